@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Configuration.Install;
+using System.Reflection;
+
+namespace QuabeTro.Constable.Installers
+{
+	public partial class DefaultInstaller : Installer
+	{
+		private const string RegisterCmdLine = "-Q -R \"cmdfile=QuabeTro.ConstableCollection.h2reg.ini\"";
+		private const string UnregisterCmdLine = "-Q -U \"cmdfile=QuabeTro.ConstableCollection.h2reg.ini\"";
+
+		public DefaultInstaller()
+		{
+			InitializeComponent();
+		}
+
+		public override void Install(System.Collections.IDictionary stateSaver)
+		{
+			this.ExecHelpReg(RegisterCmdLine);
+		}
+
+		public override void Uninstall(System.Collections.IDictionary savedState)
+		{
+			this.ExecHelpReg(UnregisterCmdLine);
+		}
+
+		private bool ExecHelpReg(string cmdLine)
+		{
+			try
+			{
+				DirectoryInfo oInDir = new DirectoryInfo(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location));
+				// Help sits beside the folder holding this assembly; at a drive root Parent is
+				// null, which throws and is caught below.
+				DirectoryInfo oOutDir = new DirectoryInfo(Path.Combine(oInDir.Parent.FullName, "Help"));
+				ProcessStartInfo oStartInfo = new ProcessStartInfo
+				{
+					FileName = Path.Combine(oOutDir.FullName, "H2Reg.exe"),
+					Arguments = cmdLine,
+					WindowStyle = ProcessWindowStyle.Hidden,
+					WorkingDirectory = oOutDir.FullName
+				};
+				using (Process oProcess = Process.Start(oStartInfo))
+				{
+					// False if H2Reg is still running after four seconds; it is not killed, and
+					// callers ignore the result.
+					return oProcess.WaitForExit(4000);
+				}
+			}
+			catch (Exception)
+			{
+				// Any failure is swallowed so setup goes on.
+				return false;
+			}
+		}
+	}
+}

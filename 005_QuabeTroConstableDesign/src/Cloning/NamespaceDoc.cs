@@ -1,0 +1,14 @@
+namespace QuabeTro.Constable.Design.Cloning
+{
+  /// <summary>
+  /// Provides cloning support for the Constable designers.
+  /// </summary>
+  [System.Runtime.CompilerServices.CompilerGenerated]
+  sealed class NamespaceDoc
+  {
+    /// <summary>
+    /// Holds only the namespace summary and is never created.
+    /// </summary>
+    private NamespaceDoc() { }
+  }
+}

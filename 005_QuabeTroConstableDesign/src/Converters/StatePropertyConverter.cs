@@ -1,0 +1,13 @@
+using QuabeTro.Constable.Model;
+
+namespace QuabeTro.Constable.Design.Converters
+{
+	public class StatePropertyConverter : RuleBasePropertyConverter
+	{
+		public override QuabeTro.Constable.Model.NamedObjectBase GetNamedObject(QuabeTro.Constable.Model.RuleBase rule)
+		{
+			// Resolves the rule's state for name lookup in the base class.
+			return rule.State;
+		}
+	}
+}
