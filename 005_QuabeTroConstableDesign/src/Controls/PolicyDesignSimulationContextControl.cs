@@ -47,7 +47,7 @@ namespace QuabeTro.Constable.Design.Controls
          this._mainPanel.SuspendLayout();
          this._propsPanel.SuspendLayout();
          this._viewPanel.SuspendLayout();
-         this._commandManager.BeginInit();
+         ((ISupportInitialize)this._commandManager).BeginInit();
          this._layout.BeginInit();
          this.SuspendLayout();
          //
@@ -146,7 +146,7 @@ namespace QuabeTro.Constable.Design.Controls
          this._mainPanel.ResumeLayout(false);
          this._propsPanel.ResumeLayout(false);
          this._viewPanel.ResumeLayout(false);
-         this._commandManager.EndInit();
+         ((ISupportInitialize)this._commandManager).EndInit();
          this._layout.EndInit();
          this.ResumeLayout(false);
 

@@ -983,7 +983,7 @@ namespace QuabeTro.Constable.Design.Forms
 				bool clean = true;
 				// A load that is not clean is marked dirty and kept out of the recent list.
 				// Because LoadedCleanly is false, a later Save goes through Save As.
-				AuthorizationPolicy policy = (AuthorizationPolicy)store.Load(moniker, out clean);
+				AuthorizationPolicy policy = (AuthorizationPolicy)store.Load(moniker, ref clean);
 				// A null policy leaves the current document in place.
 				if (policy != null)
 				{

@@ -1,0 +1,10 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("QuabeTro.Constable.Design.Shell")]
+[assembly: AssemblyDescription(PrivateAssemblyInfo.Description)]
+[assembly: AssemblyConfiguration(PrivateAssemblyInfo.Configuration)]
+[assembly: AssemblyCompany("QuabeTro")]
+[assembly: AssemblyProduct(PrivateAssemblyInfo.Product)]
+[assembly: AssemblyCopyright(PrivateAssemblyInfo.Copyright)]
+[assembly: AssemblyVersion(PrivateAssemblyInfo.Version)]
+[assembly: AssemblyFileVersion(PrivateAssemblyInfo.Version)]

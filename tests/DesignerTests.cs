@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using QuabeTro.Constable;
+using QuabeTro.Constable.Design;
+using QuabeTro.Constable.Design.Forms;
+using QuabeTro.Constable.Design.Persistence;
+using QuabeTro.Design.Persistence;
+using QuabeTro.Windows.Forms.CommandManagement;
+using Xunit;
+
+namespace QuabeTro.Tests
+{
+	/// <summary>
+	/// The designer's main window as the shell starts it.
+	/// </summary>
+	[Collection("Designer")]
+	public class DesignerTests : IDisposable
+	{
+		private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".caze");
+
+		/// <summary>
+		/// A private field of the object, such as a form's command.
+		/// </summary>
+		internal static T Field<T>(object instance, string name)
+		{
+			return (T)instance.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(instance);
+		}
+
+		private static bool _started;
+
+		/// <summary>
+		/// Opens a main window, the first as the shell does with its splash, and waits until its
+		/// start-up has run.
+		/// </summary>
+		internal static PolicyDesignForm StartDesigner()
+		{
+			if (_started)
+			{
+				new PolicyDesignForm().Show();
+			}
+			else
+			{
+				_started = true;
+				new PolicyDesignApplicationContext();
+			}
+			PolicyDesignForm[] forms = PolicyDesignForm.GetActiveForms();
+			DesignFrameworkTests.Pump(1500);
+			return forms[forms.Length - 1];
+		}
+
+		public void Dispose()
+		{
+			foreach (PolicyDesignForm form in PolicyDesignForm.GetActiveForms())
+			{
+				if (form.PolicyDocument != null)
+				{
+					form.PolicyDocument.MarkClean();
+				}
+				form.Close();
+			}
+			File.Delete(_file);
+		}
+
+		[Fact]
+		public void StartShowsTheModelAndSimulationTabsAndTheStatisticsExtension()
+		{
+			PolicyDesignForm form = StartDesigner();
+			TabControl tabs = Field<TabControl>(form, "_tabs");
+			Assert.Equal(new[] { "Model", "Simulation" }, new[] { tabs.TabPages[0].Text, tabs.TabPages[1].Text });
+			Assert.NotNull(form.PolicyDocument.Policy);
+			bool statistics = false;
+			foreach (MenuItem item in form.GetHostMenu(PolicyDesignHostMenuItem.View).MenuItems)
+			{
+				statistics |= item.Text == "Policy &Statistics";
+			}
+			Assert.True(statistics);
+		}
+
+		[Fact]
+		public void SavedPolicyOpensAgainAndJoinsTheRecentFileList()
+		{
+			PolicyDesignForm form = StartDesigner();
+			SamplePolicy sample = new SamplePolicy();
+			form.PolicyDocument = new PolicyDocument(new FilePolicyStore(), sample.Policy, new FileMoniker(_file));
+			form.PolicyDocument.MarkDirty();
+			Field<Command>(form, "_fileSave").Execute();
+			Assert.False(form.PolicyDocument.IsDirty);
+			form.PolicyDocument = new PolicyDocument(new FilePolicyStore());
+
+			PolicyDesignForm other = StartDesigner();
+			other.OpenPolicyFile(_file);
+			AuthorizationPolicy policy = other.PolicyDocument.Policy;
+			Assert.NotSame(sample.Policy, policy);
+			Assert.Equal(2, policy.ActionRules.Count);
+			Assert.Same(policy.States["Approved"], policy.ActionRules[1].TargetState);
+
+			RecentPolicyDocumentList recent = RecentPolicyDocumentList.Instance;
+			recent.Save();
+			typeof(RecentPolicyDocumentList).GetField("_entries", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recent, null);
+			Assert.Contains(recent.GetSortedList(), entry => entry.PersistentMoniker.Equals(new FileMoniker(_file))
+				&& entry.PersistentStore.Equals(new FilePolicyStore()));
+			recent.Clear();
+			Assert.Empty(recent.GetSortedList());
+		}
+	}
+}
