@@ -16,59 +16,65 @@ namespace QuabeTro.Tests
 		[Fact]
 		public void BoundElementsExecuteAndFollowTheCommandState()
 		{
-			using (Form form = new Form())
-			using (CommandManager manager = new CommandManager())
+			UiThread.Run(delegate
 			{
-				Command command = new Command();
-				MenuItem menuItem = new MenuItem("&Do");
-				ToolBar toolBar = new ToolBar();
-				ToolBarButton toolBarButton = new ToolBarButton("Do");
-				toolBar.Buttons.Add(toolBarButton);
-				Button button = new Button();
-				form.Controls.Add(toolBar);
-				form.Controls.Add(button);
-				// As in designer code: the toolbar button's adapter finds its toolbar in EndInit.
-				((ISupportInitialize)manager).BeginInit();
-				manager.SetCommand(menuItem, command);
-				manager.SetCommand(toolBarButton, command);
-				manager.SetCommand(button, command);
-				((ISupportInitialize)manager).EndInit();
-				form.Show();
+				using (Form form = new Form())
+				using (CommandManager manager = new CommandManager())
+				{
+					Command command = new Command();
+					MenuItem menuItem = new MenuItem("&Do");
+					ToolBar toolBar = new ToolBar();
+					ToolBarButton toolBarButton = new ToolBarButton("Do");
+					toolBar.Buttons.Add(toolBarButton);
+					Button button = new Button();
+					form.Controls.Add(toolBar);
+					form.Controls.Add(button);
+					// As in designer code: the toolbar button's adapter finds its toolbar in EndInit.
+					((ISupportInitialize)manager).BeginInit();
+					manager.SetCommand(menuItem, command);
+					manager.SetCommand(toolBarButton, command);
+					manager.SetCommand(button, command);
+					((ISupportInitialize)manager).EndInit();
+					form.Show();
 
-				int executed = 0;
-				command.CommandExecuted += delegate { executed++; };
-				button.PerformClick();
-				menuItem.PerformClick();
-				toolBar.GetType().GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
-					.Invoke(toolBar, new object[] { new ToolBarButtonClickEventArgs(toolBarButton) });
-				Assert.Equal(3, executed);
+					int executed = 0;
+					command.CommandExecuted += delegate { executed++; };
+					button.PerformClick();
+					menuItem.PerformClick();
+					toolBar.GetType().GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(toolBar, new object[] { new ToolBarButtonClickEventArgs(toolBarButton) });
+					Assert.Equal(3, executed);
 
-				command.Enabled = false;
-				Application.RaiseIdle(EventArgs.Empty);
-				Assert.False(menuItem.Enabled);
-				Assert.False(toolBarButton.Enabled);
-				Assert.False(button.Enabled);
-			}
+					command.Enabled = false;
+					Application.RaiseIdle(EventArgs.Empty);
+					Assert.False(menuItem.Enabled);
+					Assert.False(toolBarButton.Enabled);
+					Assert.False(button.Enabled);
+				}
+			});
 		}
 
 		[Fact]
 		public void HandledExecuteExceptionGoesNoFurther()
 		{
-			using (CommandManager manager = new CommandManager())
+			UiThread.Run(delegate
 			{
-				Command command = new Command();
-				manager.Commands.Add(command);
-				InvalidOperationException thrown = new InvalidOperationException("boom");
-				command.CommandExecuted += delegate { throw thrown; };
-				Exception seen = null;
-				manager.ExecuteException += delegate(object sender, ExecuteExceptionEventArgs e)
+				using (CommandManager manager = new CommandManager())
 				{
-					seen = e.Exception;
-					e.Handled = true;
-				};
-				command.Execute();
-				Assert.Same(thrown, seen);
-			}
+					Command command = new Command();
+					manager.Commands.Add(command);
+					InvalidOperationException thrown = new InvalidOperationException("boom");
+					command.CommandExecuted += delegate { throw thrown; };
+					Exception seen = null;
+					manager.ExecuteException += delegate(object sender, ExecuteExceptionEventArgs e)
+					{
+						seen = e.Exception;
+						e.Handled = true;
+					};
+					command.Execute();
+					Assert.Same(thrown, seen);
+				}
+			});
 		}
 	}
 }

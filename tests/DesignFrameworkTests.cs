@@ -59,40 +59,46 @@ namespace QuabeTro.Tests
 		[Fact]
 		public void RestoredFormComesBackWithTheSizeItClosedWith()
 		{
-			using (Form form = CreateRestoredForm())
+			UiThread.Run(delegate
 			{
-				form.Show();
-				form.Size = new Size(417, 333);
-				form.Close();
-			}
-			using (Form form = CreateRestoredForm())
-			{
-				Assert.Equal(new Size(417, 333), form.Size);
-				Assert.Equal(FormStartPosition.Manual, form.StartPosition);
-			}
+				using (Form form = CreateRestoredForm())
+				{
+					form.Show();
+					form.Size = new Size(417, 333);
+					form.Close();
+				}
+				using (Form form = CreateRestoredForm())
+				{
+					Assert.Equal(new Size(417, 333), form.Size);
+					Assert.Equal(FormStartPosition.Manual, form.StartPosition);
+				}
+			});
 		}
 
 		[Fact]
 		public void InstanceViewShowsExpandableCollectionsAndRaisesOneSelectionChangedPerBurst()
 		{
-			SamplePolicy sample = new SamplePolicy();
-			using (Form form = new Form())
+			UiThread.Run(delegate
 			{
-				InstanceView view = new InstanceView();
-				form.Controls.Add(view);
-				form.Show();
-				view.RootInstance = sample.Policy;
-				Assert.Equal(1 + 6 + 11, view.GetTotalEntriesCount());
+				SamplePolicy sample = new SamplePolicy();
+				using (Form form = new Form())
+				{
+					InstanceView view = new InstanceView();
+					form.Controls.Add(view);
+					form.Show();
+					view.RootInstance = sample.Policy;
+					Assert.Equal(1 + 6 + 11, view.GetTotalEntriesCount());
 
-				int changes = 0;
-				view.SelectionChanged += delegate { changes++; };
-				view.SelectedInstance = sample.Author;
-				view.SelectedInstance = sample.Draft;
-				view.SelectedInstance = sample.ApproveRule;
-				Pump(400);
-				Assert.Equal(1, changes);
-				Assert.Same(sample.ApproveRule, view.SelectedInstance);
-			}
+					int changes = 0;
+					view.SelectionChanged += delegate { changes++; };
+					view.SelectedInstance = sample.Author;
+					view.SelectedInstance = sample.Draft;
+					view.SelectedInstance = sample.ApproveRule;
+					Pump(400);
+					Assert.Equal(1, changes);
+					Assert.Same(sample.ApproveRule, view.SelectedInstance);
+				}
+			});
 		}
 	}
 }

@@ -28,81 +28,108 @@ namespace QuabeTro.Tests
 			return (T)instance.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(instance);
 		}
 
-		private static bool _started;
+		private static PolicyDesignForm _first;
 
 		/// <summary>
-		/// Opens a main window, the first as the shell does with its splash, and waits until its
-		/// start-up has run.
+		/// The window the shell's application context opens, with its splash. It stays open: closing
+		/// the last window ends the window thread.
+		/// </summary>
+		internal static PolicyDesignForm FirstDesigner
+		{
+			get
+			{
+				if (_first == null)
+				{
+					new PolicyDesignApplicationContext();
+					_first = PolicyDesignForm.GetActiveForms()[0];
+					DesignFrameworkTests.Pump(1500);
+				}
+				return _first;
+			}
+		}
+
+		/// <summary>
+		/// Opens another main window, as Window > New Window does, once its start-up has run.
 		/// </summary>
 		internal static PolicyDesignForm StartDesigner()
 		{
-			if (_started)
+			Assert.NotNull(FirstDesigner);
+			PolicyDesignForm form = new PolicyDesignForm();
+			form.Show();
+			DesignFrameworkTests.Pump(1000);
+			return form;
+		}
+
+		/// <summary>
+		/// Closes every main window but the first, discarding changes.
+		/// </summary>
+		internal static void CloseDesigners()
+		{
+			foreach (PolicyDesignForm form in PolicyDesignForm.GetActiveForms())
 			{
-				new PolicyDesignForm().Show();
+				if (form != _first)
+				{
+					form.PolicyDocument.MarkClean();
+					form.Close();
+				}
 			}
-			else
-			{
-				_started = true;
-				new PolicyDesignApplicationContext();
-			}
-			PolicyDesignForm[] forms = PolicyDesignForm.GetActiveForms();
-			DesignFrameworkTests.Pump(1500);
-			return forms[forms.Length - 1];
 		}
 
 		public void Dispose()
 		{
-			foreach (PolicyDesignForm form in PolicyDesignForm.GetActiveForms())
+			UiThread.Run(delegate
 			{
-				if (form.PolicyDocument != null)
-				{
-					form.PolicyDocument.MarkClean();
-				}
-				form.Close();
-			}
-			File.Delete(_file);
+				CloseDesigners();
+				File.Delete(_file);
+			});
 		}
 
 		[Fact]
 		public void StartShowsTheModelAndSimulationTabsAndTheStatisticsExtension()
 		{
-			PolicyDesignForm form = StartDesigner();
-			TabControl tabs = Field<TabControl>(form, "_tabs");
-			Assert.Equal(new[] { "Model", "Simulation" }, new[] { tabs.TabPages[0].Text, tabs.TabPages[1].Text });
-			Assert.NotNull(form.PolicyDocument.Policy);
-			bool statistics = false;
-			foreach (MenuItem item in form.GetHostMenu(PolicyDesignHostMenuItem.View).MenuItems)
+			UiThread.Run(delegate
 			{
-				statistics |= item.Text == "Policy &Statistics";
-			}
-			Assert.True(statistics);
+				PolicyDesignForm form = FirstDesigner;
+				TabControl tabs = Field<TabControl>(form, "_tabs");
+				Assert.Equal(new[] { "Model", "Simulation" }, new[] { tabs.TabPages[0].Text, tabs.TabPages[1].Text });
+				Assert.NotNull(form.PolicyDocument.Policy);
+				bool statistics = false;
+				foreach (MenuItem item in form.GetHostMenu(PolicyDesignHostMenuItem.View).MenuItems)
+				{
+					statistics |= item.Text == "Policy &Statistics";
+				}
+				Assert.True(statistics);
+			});
 		}
 
 		[Fact]
 		public void SavedPolicyOpensAgainAndJoinsTheRecentFileList()
 		{
-			PolicyDesignForm form = StartDesigner();
-			SamplePolicy sample = new SamplePolicy();
-			form.PolicyDocument = new PolicyDocument(new FilePolicyStore(), sample.Policy, new FileMoniker(_file));
-			form.PolicyDocument.MarkDirty();
-			Field<Command>(form, "_fileSave").Execute();
-			Assert.False(form.PolicyDocument.IsDirty);
-			form.PolicyDocument = new PolicyDocument(new FilePolicyStore());
+			UiThread.Run(delegate
+			{
+				PolicyDesignForm form = StartDesigner();
+				SamplePolicy sample = new SamplePolicy();
+				form.PolicyDocument = new PolicyDocument(new FilePolicyStore(), sample.Policy, new FileMoniker(_file));
+				form.PolicyDocument.MarkDirty();
+				Field<Command>(form, "_fileSave").Execute();
+				Assert.False(form.PolicyDocument.IsDirty);
+				form.PolicyDocument = new PolicyDocument(new FilePolicyStore());
 
-			PolicyDesignForm other = StartDesigner();
-			other.OpenPolicyFile(_file);
-			AuthorizationPolicy policy = other.PolicyDocument.Policy;
-			Assert.NotSame(sample.Policy, policy);
-			Assert.Equal(2, policy.ActionRules.Count);
-			Assert.Same(policy.States["Approved"], policy.ActionRules[1].TargetState);
+				PolicyDesignForm other = StartDesigner();
+				other.OpenPolicyFile(_file);
+				AuthorizationPolicy policy = other.PolicyDocument.Policy;
+				Assert.NotSame(sample.Policy, policy);
+				Assert.Equal(2, policy.ActionRules.Count);
+				Assert.Same(policy.States["Approved"], policy.ActionRules[1].TargetState);
 
-			RecentPolicyDocumentList recent = RecentPolicyDocumentList.Instance;
-			recent.Save();
-			typeof(RecentPolicyDocumentList).GetField("_entries", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recent, null);
-			Assert.Contains(recent.GetSortedList(), entry => entry.PersistentMoniker.Equals(new FileMoniker(_file))
-				&& entry.PersistentStore.Equals(new FilePolicyStore()));
-			recent.Clear();
-			Assert.Empty(recent.GetSortedList());
+				RecentPolicyDocumentList recent = RecentPolicyDocumentList.Instance;
+				recent.Save();
+				typeof(RecentPolicyDocumentList).GetField("_entries", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recent, null);
+				Assert.Contains(recent.GetSortedList(), entry => entry.PersistentMoniker.Equals(new FileMoniker(_file))
+					&& entry.PersistentStore.Equals(new FilePolicyStore()));
+				recent.Clear();
+				Assert.Empty(recent.GetSortedList());
+			});
 		}
 	}
 }

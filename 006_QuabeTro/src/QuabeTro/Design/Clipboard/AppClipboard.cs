@@ -221,7 +221,8 @@ namespace QuabeTro.Design.Clipboard {
             // shows.
             ClipboardEntry entry = new ClipboardEntry(instance, info.VisualInfo.Name);
             // Passing true keeps the data on the clipboard after the application exits.
-            System.Windows.Forms.Clipboard.SetDataObject(entry, true);
+            // Wrapped in a DataObject, which Mono does not do for a plain object.
+            System.Windows.Forms.Clipboard.SetDataObject(new System.Windows.Forms.DataObject(entry), true);
             return handler;
         }
 

@@ -129,8 +129,10 @@ namespace QuabeTro.Windows.Forms
 				if (form != null)
 				{
 					Rectangle bounds = new Rectangle(numbers[0], numbers[1], numbers[2], numbers[3]);
+					Rectangle area = Screen.FromRectangle(bounds).WorkingArea;
+					bounds.Size = new Size(Math.Min(bounds.Width, area.Width), Math.Min(bounds.Height, area.Height));
 					// Bounds that no screen shows any more are left to the form's own start position.
-					if (Screen.FromRectangle(bounds).WorkingArea.IntersectsWith(bounds))
+					if (area.IntersectsWith(bounds))
 					{
 						form.StartPosition = FormStartPosition.Manual;
 						form.Bounds = bounds;
