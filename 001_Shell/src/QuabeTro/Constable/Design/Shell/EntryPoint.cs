@@ -22,7 +22,7 @@ namespace QuabeTro.Constable.Design.Shell
 			// the first instance keeps it for the whole message loop.
 			using (new Mutex(true, SharedMutexName, out createdNew))
 			{
-				if (createdNew)
+				if (createdNew && !InstanceConnector.IsFirstInstanceRunning())
 				{
 					// The first instance hosts the connector and the application context.
 					FirstInstanceStartup(args);

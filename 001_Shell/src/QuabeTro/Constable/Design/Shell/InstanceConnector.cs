@@ -60,6 +60,30 @@ namespace QuabeTro.Constable.Design.Shell
 		}
 
 		/// <summary>
+		/// Whether a first instance answers at the saved endpoint. Mono's named mutexes are private
+		/// to each process, so the shell asks the endpoint as well.
+		/// </summary>
+		internal static bool IsFirstInstanceRunning()
+		{
+			try
+			{
+				InstanceConnector connector = Connect();
+				return connector != null && connector.IsAlive;
+			}
+			catch (Exception)
+			{
+				// A stale endpoint of a process that is gone.
+				return false;
+			}
+		}
+
+		/// <summary>Answers through a proxy as long as the first instance runs.</summary>
+		public bool IsAlive
+		{
+			get { return true; }
+		}
+
+		/// <summary>
 		/// Returns null only when no endpoint was ever saved; a stale endpoint yields a proxy whose
 		/// first call fails.
 		/// </summary>
@@ -94,6 +118,9 @@ namespace QuabeTro.Constable.Design.Shell
 			// A new GUID per process keeps port names from colliding, which is why the URL has to
 			// be shared through the registry.
 			properties.Add("portName", Guid.NewGuid().ToString("N"));
+			// The channel is named after its port, so that a second channel in the process does
+			// not clash with the first.
+			properties.Add("name", properties["portName"]);
 			// Only the current account may connect to the port.
 			properties.Add("authorizedGroup", WindowsIdentity.GetCurrent().Name);
 
