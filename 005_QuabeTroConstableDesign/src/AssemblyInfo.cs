@@ -1,6 +1,7 @@
+// Assembly attributes from the PrivateAssemblyInfo of the assembly that compiles this file; the
+// shell (001) compiles it too, so the registry path of its per-user settings gets its product and version.
 using System.Reflection;
 
-[assembly: AssemblyTitle("QuabeTro.Constable.Design")]
 [assembly: AssemblyDescription(PrivateAssemblyInfo.Description)]
 [assembly: AssemblyConfiguration(PrivateAssemblyInfo.Configuration)]
 [assembly: AssemblyCompany("QuabeTro")]
