@@ -144,6 +144,10 @@ namespace QuabeTro.Tests
 				Assert.Same(draft, pasted.State);
 				Assert.Same(target.States[1], pasted.TargetState);
 				Assert.Same(target.Actions["Approve"], pasted.Action);
+				// The property grid edits the rule's references with the designer's converters and editors.
+				System.ComponentModel.PropertyDescriptor role = System.ComponentModel.TypeDescriptor.GetProperties(pasted)["Role"];
+				Assert.IsType<QuabeTro.Constable.Design.Converters.RolePropertyConverter>(role.Converter);
+				Assert.IsType<QuabeTro.Constable.Design.Editors.RolePropertyEditor>(role.GetEditor(typeof(System.Drawing.Design.UITypeEditor)));
 				Assert.Equal("Paste Action Rule", engine.UndoLabel);
 				engine.Undo();
 				Assert.Empty(target.ActionRules);
