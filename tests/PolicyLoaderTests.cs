@@ -33,6 +33,8 @@ namespace QuabeTro.Tests
 			Assert.Equal(3, policy.States.Count);
 			Assert.Equal("Approve it", policy.Actions[1].Name);
 			Assert.Equal("Accepts the document.", policy.Actions[1].Description);
+			policy.Actions[0].Id = "Create";
+			Assert.Equal("Create", policy.Actions[0].Name);
 			ActionRule approve = policy.ActionRules[1];
 			Assert.Same(policy.Actions[1], approve.Action);
 			Assert.Same(policy.Roles[1], approve.Role);

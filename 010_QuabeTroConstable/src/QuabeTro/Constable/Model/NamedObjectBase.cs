@@ -30,12 +30,13 @@ namespace QuabeTro.Constable.Model
 		}
 
 		/// <summary>
-		/// The label shown to people; the Id when no name is set.
+		/// The label shown to people; the Id when no name is set. A name equal to the Id, as a
+		/// saved file holds for an unnamed object, is kept as no name, so it follows the Id.
 		/// </summary>
 		public string Name
 		{
 			get { return string.IsNullOrEmpty(_name) ? _id : _name; }
-			set { SetProperty(ref _name, value, "Name"); }
+			set { SetProperty(ref _name, (value == _id) ? null : value, "Name"); }
 		}
 
 		public string Description
