@@ -35,7 +35,7 @@ namespace QuabeTro.DocumentApproval.Server
 		public DataSet CreateDocument()
 		{
 			DataSet result = NewDocumentSet();
-			AddRow(result.Tables[0], DBNull.Value, string.Empty, string.Empty, NewStateId, CurrentUser, DBNull.Value, true);
+			AddRow(result.Tables[0], DBNull.Value, string.Empty, string.Empty, NewStateId, CurrentUser, DBNull.Value, null);
 			return result;
 		}
 
@@ -196,6 +196,8 @@ namespace QuabeTro.DocumentApproval.Server
 		private static DataSet Query(string sql, bool withPolicy, params object[] parameters)
 		{
 			DataSet result = NewDocumentSet();
+			// A list needs only the states' names, read from one copy of the policy.
+			AuthorizationPolicy names = withPolicy ? null : LoadPolicy(NewStateId, null);
 			using (SqliteConnection connection = Open())
 			using (SqliteCommand command = CreateCommand(connection, sql, parameters))
 			using (SqliteDataReader reader = command.ExecuteReader())
@@ -203,16 +205,20 @@ namespace QuabeTro.DocumentApproval.Server
 				while (reader.Read())
 				{
 					AddRow(result.Tables[0], reader["id"], reader["title"], reader["content"], (string)reader["state_id"],
-						reader["author_user_id"], reader["reviewer_user_id"], withPolicy);
+						reader["author_user_id"], reader["reviewer_user_id"], names);
 				}
 			}
 			return result;
 		}
 
-		private static void AddRow(DataTable table, object id, object title, object content, string stateId, object author, object reviewer, bool withPolicy)
+		/// <summary>
+		/// Adds a document row; without a shared copy of the policy for the state names, the row
+		/// carries its own policy for its state and author.
+		/// </summary>
+		private static void AddRow(DataTable table, object id, object title, object content, string stateId, object author, object reviewer, AuthorizationPolicy names)
 		{
-			AuthorizationPolicy policy = LoadPolicy(stateId, author as string);
-			table.Rows.Add(id, title, content, stateId, policy.CurrentState.Name, author, reviewer, withPolicy ? policy : null);
+			AuthorizationPolicy policy = names ?? LoadPolicy(stateId, author as string);
+			table.Rows.Add(id, title, content, stateId, policy.States[stateId].Name, author, reviewer, (names == null) ? policy : null);
 		}
 
 		/// <summary>
