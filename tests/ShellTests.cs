@@ -1,17 +1,19 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using QuabeTro.Constable;
 using QuabeTro.Constable.Design.Forms;
 using QuabeTro.Constable.Design.Shell;
+using QuabeTro.Windows.Forms.CommandManagement;
 using Xunit;
 
 namespace QuabeTro.Tests
 {
 	/// <summary>
-	/// The designer shell: a later start hands its file to the running instance, and /regserver.
+	/// The designer shell: a later start hands its file to the running instance, /regserver, and the Help menu's links.
 	/// </summary>
 	[Collection("Designer")]
 	public class ShellTests : IDisposable
@@ -50,6 +52,38 @@ namespace QuabeTro.Tests
 				Assert.Equal(windows + 1, forms.Length);
 				Assert.Equal("Documents", forms[forms.Length - 1].PolicyDocument.Policy.Id);
 			});
+		}
+
+		[Fact]
+		public void HelpMenuHandsItsUrlsToTheBrowser()
+		{
+			string folder = AppDomain.CurrentDomain.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(folder, "stubs")))
+			{
+				folder = Path.GetDirectoryName(folder.TrimEnd('/'));
+			}
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", Path.Combine(folder, "stubs") + ":" + path);
+			Environment.SetEnvironmentVariable("XDG_OPEN_LOG", _file);
+			try
+			{
+				UiThread.Run(delegate
+				{
+					DesignerTests.Field<Command>(DesignerTests.FirstDesigner, "_helpHomepage").Execute();
+					DesignerTests.Field<Command>(DesignerTests.FirstDesigner, "_helpOnlineSupport").Execute();
+				});
+				for (int i = 0; i < 100 && (!File.Exists(_file) || File.ReadAllLines(_file).Length < 2); i++)
+				{
+					Thread.Sleep(100);
+				}
+				string[] urls = File.ReadAllLines(_file);
+				Array.Sort(urls);
+				Assert.Equal(new string[] { "http://www.vendor.example/caze_default.asp", "http://www.vendor.example/forums/" }, urls);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
 		}
 
 		[Fact]

@@ -105,6 +105,13 @@ namespace QuabeTro.Constable.Design
 
         ProcessStartInfo startInfo = new ProcessStartInfo(url);
         startInfo.UseShellExecute = true;
+        // Mono's shell execute finds the desktop's url handler but never runs it, so on Unix
+        // the url goes to that handler, xdg-open, directly.
+        if (Environment.OSVersion.Platform == PlatformID.Unix)
+        {
+          startInfo = new ProcessStartInfo("xdg-open", "\"" + url + "\"");
+          startInfo.UseShellExecute = false;
+        }
         // Shell execute lets the system pick the handler for the url; any failure is reported
         // through ShowError and turned into a false result.
         Process.Start(startInfo);
