@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Xunit;
@@ -58,6 +59,22 @@ namespace QuabeTro.Tests
 			{
 				ExceptionDispatchInfo.Capture(error).Throw();
 			}
+		}
+	}
+
+	/// <summary>
+	/// Folders of the checkout the tests run in, found by walking up from the test's output folder.
+	/// </summary>
+	internal static class Checkout
+	{
+		public static string Folder(string name)
+		{
+			string folder = AppDomain.CurrentDomain.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(folder, name)))
+			{
+				folder = Path.GetDirectoryName(folder.TrimEnd('/'));
+			}
+			return Path.Combine(folder, name);
 		}
 	}
 }

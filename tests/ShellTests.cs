@@ -57,13 +57,8 @@ namespace QuabeTro.Tests
 		[Fact]
 		public void HelpMenuHandsItsUrlsToTheBrowser()
 		{
-			string folder = AppDomain.CurrentDomain.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(folder, "stubs")))
-			{
-				folder = Path.GetDirectoryName(folder.TrimEnd('/'));
-			}
 			string path = Environment.GetEnvironmentVariable("PATH");
-			Environment.SetEnvironmentVariable("PATH", Path.Combine(folder, "stubs") + ":" + path);
+			Environment.SetEnvironmentVariable("PATH", Checkout.Folder("stubs") + ":" + path);
 			Environment.SetEnvironmentVariable("XDG_OPEN_LOG", _file);
 			try
 			{

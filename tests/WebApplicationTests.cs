@@ -22,12 +22,7 @@ namespace QuabeTro.Tests
 
 		public WebApplicationTests()
 		{
-			string folder = AppDomain.CurrentDomain.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(folder, "007_QuabeTroDocumentApprovalWeb")))
-			{
-				folder = Path.GetDirectoryName(folder.TrimEnd('/'));
-			}
-			_serve = Path.Combine(folder, "007_QuabeTroDocumentApprovalWeb", "serve.sh");
+			_serve = Path.Combine(Checkout.Folder("007_QuabeTroDocumentApprovalWeb"), "serve.sh");
 			Serve("start");
 		}
 
