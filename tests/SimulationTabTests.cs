@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using QuabeTro.Constable.Design;
 using QuabeTro.Constable.Design.Controls;
+using QuabeTro.Constable.Design.Editors;
 using QuabeTro.Constable.Design.Forms;
 using QuabeTro.Constable.Design.Persistence;
 using QuabeTro.Design.Controls;
@@ -130,6 +134,59 @@ namespace QuabeTro.Tests
 				Application.RaiseIdle(EventArgs.Empty);
 				Assert.False(_sample.TitleRule.IsEnabled);
 				Assert.True(((TextBox)Panel(form, "_bottomPanel")[1]).ReadOnly);
+			});
+		}
+
+		/// <summary>
+		/// A property grid entry as Mono's grid hands it to an editor: its context serves nothing,
+		/// the provider serves the drop-down, which here picks as the user would.
+		/// </summary>
+		private sealed class GridEntry : ITypeDescriptorContext, IWindowsFormsEditorService
+		{
+			private readonly object _instance;
+			private readonly Action<Control> _pick;
+
+			public GridEntry(object instance, Action<Control> pick)
+			{
+				_instance = instance;
+				_pick = pick;
+			}
+
+			public object Edit(UITypeEditor editor)
+			{
+				return editor.EditValue(this, new Provider(this), null);
+			}
+
+			public IContainer Container { get { return null; } }
+			public object Instance { get { return _instance; } }
+			public PropertyDescriptor PropertyDescriptor { get { return null; } }
+			public bool OnComponentChanging() { return true; }
+			public void OnComponentChanged() { }
+			public object GetService(Type serviceType) { return null; }
+			public void CloseDropDown() { }
+			public void DropDownControl(Control control) { _pick(control); }
+			public DialogResult ShowDialog(Form dialog) { return DialogResult.Cancel; }
+
+			private sealed class Provider : IServiceProvider
+			{
+				private readonly GridEntry _entry;
+				public Provider(GridEntry entry) { _entry = entry; }
+				public object GetService(Type serviceType) { return serviceType == typeof(IWindowsFormsEditorService) ? _entry : null; }
+			}
+		}
+
+		[Fact]
+		public void PropertyGridDropDownsPickTheSimulatedStateRolesAndARulesReferences()
+		{
+			UiThread.Run(delegate
+			{
+				Assert.Same(_sample.Approved, new GridEntry(_context, delegate(Control picker) { ((DropDownPicker)picker).SelectedItem = _sample.Approved; })
+					.Edit(new CurrentStatePropertyEditor()));
+				StringCollection roles = (StringCollection)new GridEntry(_context, delegate(Control selector) { ((RolesSelectorControl)selector).List.SetItemChecked(1, true); })
+					.Edit(new RolesPropertyEditor());
+				Assert.Equal(new[] { "Reviewer" }, new[] { roles[0] });
+				Assert.Same(_sample.Approved, new GridEntry(_sample.TitleRule, delegate(Control picker) { ((DropDownPicker)picker).SelectedItem = _sample.Approved; })
+					.Edit(new StatePropertyEditor()));
 			});
 		}
 	}

@@ -42,7 +42,7 @@ namespace QuabeTro.Constable.Design.Editors
 		{
 			// Without the Windows Forms editor service there is no drop-down, and the value is
 			// returned as given.
-			_editorService = context.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
+			_editorService = provider.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
 			if (_editorService == null)
 			{
 				return value;

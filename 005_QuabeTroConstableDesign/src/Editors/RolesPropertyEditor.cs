@@ -37,7 +37,7 @@ namespace QuabeTro.Constable.Design.Editors
 		{
 			// Without the editor service the drop-down cannot be shown, and the value is returned
 			// unchanged.
-			_editorService = context.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
+			_editorService = provider.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
 			if (_editorService == null)
 			{
 				return value;

@@ -51,7 +51,7 @@ namespace QuabeTro.Constable.Design.Editors
 		{
 			// Without the Windows Forms editor service no drop-down can be shown, so the value is
 			// returned unchanged.
-			_editorService = context.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
+			_editorService = provider.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
 			if (_editorService == null)
 			{
 				return value;
