@@ -131,5 +131,21 @@ namespace QuabeTro.Tests
 				Assert.Empty(recent.GetSortedList());
 			});
 		}
+
+		[Fact]
+		public void NewWindowOpensAnotherMainWindowWithADefaultPolicy()
+		{
+			UiThread.Run(delegate
+			{
+				PolicyDesignForm form = StartDesigner();
+				form.PolicyDocument = new PolicyDocument(new FilePolicyStore(), new SamplePolicy().Policy);
+				int count = PolicyDesignForm.GetActiveForms().Length;
+				Field<Command>(form, "_windowNewWindow").Execute();
+				DesignFrameworkTests.Pump(1000);
+				PolicyDesignForm[] forms = PolicyDesignForm.GetActiveForms();
+				Assert.Equal(count + 1, forms.Length);
+				Assert.Empty(forms[count].PolicyDocument.Policy.ActionRules);
+			});
+		}
 	}
 }

@@ -1,23 +1,13 @@
-using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
 /// <summary>
-/// Provides access to keyboard state information by exposing Win32 methods.
+/// Provides access to keyboard state information.
 /// </summary>
 internal sealed class KeyboardHelper
 {
-  /// <summary>
-  /// Declared with the name user32 and no extension; the system loader resolves it as user32.dll.
-  /// </summary>
-  [DllImport("user32")]
-  private static extern short GetAsyncKeyState(int nVirtKey);
-
-  private const int VK_SHIFT = 0x10;
-
   public static bool IsShiftPressed
   {
-    // Any nonzero state counts as pressed, including the low bit that means the key was pressed
-    // since the previous call.
-    get { return GetAsyncKeyState(KeyboardHelper.VK_SHIFT) != 0; }
+    get { return (Control.ModifierKeys & Keys.Shift) == Keys.Shift; }
   }
 
   /// <summary>
