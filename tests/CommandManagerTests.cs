@@ -73,6 +73,13 @@ namespace QuabeTro.Tests
 					};
 					command.Execute();
 					Assert.Same(thrown, seen);
+
+					// So do errors of a command in a collection the manager is given later.
+					seen = null;
+					manager.Commands = new CommandCollection();
+					manager.Commands.Add(command);
+					command.Execute();
+					Assert.Same(thrown, seen);
 				}
 			});
 		}

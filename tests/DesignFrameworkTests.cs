@@ -1,8 +1,12 @@
 using System;
+using System.CodeDom.Compiler;
+using System.Collections;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.CSharp;
 using QuabeTro.Design.Controls;
 using QuabeTro.Design.Persistence;
 using QuabeTro.Windows.Forms;
@@ -73,6 +77,48 @@ namespace QuabeTro.Tests
 					Assert.Equal(FormStartPosition.Manual, form.StartPosition);
 				}
 			});
+		}
+
+		[Fact]
+		public void EnterThatAListLeavesUnhandledReachesTheFormsAcceptButton()
+		{
+			UiThread.Run(delegate
+			{
+				using (Form form = new Form())
+				{
+					Button ok = new Button();
+					int clicks = 0;
+					ok.Click += delegate { clicks++; };
+					KeyboardDrivenCheckedListBox list = new KeyboardDrivenCheckedListBox();
+					list.EnterPressed += delegate(object sender, KeyEventArgs e) { e.Handled = false; };
+					form.Controls.Add(ok);
+					form.Controls.Add(list);
+					form.AcceptButton = ok;
+					form.Show();
+					typeof(KeyboardDrivenCheckedListBox).GetMethod("ProcessDialogKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+						.Invoke(list, new object[] { Keys.Enter });
+					Assert.Equal(1, clicks);
+				}
+			});
+		}
+
+		[Fact]
+		public void TypesAreFoundInAnAssemblyOneOfWhoseTypesCannotLoad()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			CompilerParameters parameters = new CompilerParameters(new string[] { "System.dll" }, Path.Combine(folder, "Missing.dll"));
+			Assert.Empty(new CSharpCodeProvider().CompileAssemblyFromSource(parameters, "public class Missing { }").Errors);
+			parameters = new CompilerParameters(new string[] { "System.dll", parameters.OutputAssembly }, Path.Combine(folder, "Partly.dll"));
+			Assert.Empty(new CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+				"public class Broken : Missing { } public class Whole : System.Collections.ArrayList { }").Errors);
+			File.Delete(Path.Combine(folder, "Missing.dll"));
+			Assembly partly = Assembly.LoadFrom(parameters.OutputAssembly);
+
+			Type[] types = QuabeTro.Design.Context.GetAvailableTypes(typeof(ArrayList),
+				delegate(Assembly assembly, Type baseType) { return assembly == partly; }, QuabeTro.Design.Context.IsPublicCreatableTypeFilter);
+			Assert.Equal(new[] { "Whole" }, Array.ConvertAll(types, delegate(Type type) { return type.Name; }));
+			Directory.Delete(folder, true);
 		}
 
 		[Fact]

@@ -99,6 +99,9 @@ namespace QuabeTro.Tests
 					statistics |= item.Text == "Policy &Statistics";
 				}
 				Assert.True(statistics);
+				// The splash closes at once when asked to with no delay.
+				typeof(PolicyDesignForm).Assembly.GetType("QuabeTro.Constable.Design.Forms.SplashForm").GetMethod("ScheduleStop").Invoke(null, new object[] { 0 });
+				DesignFrameworkTests.Pump(100);
 			});
 		}
 

@@ -103,8 +103,17 @@ namespace QuabeTro.Tests
 				using (ClonePolicyObjectForm clone = new ClonePolicyObjectForm(handler, engine))
 				{
 					clone.Show();
-					DesignerTests.Field<TextBox>(clone, "_clonedObjectId").Text = "Editor";
+					TextBox id = DesignerTests.Field<TextBox>(clone, "_clonedObjectId");
+					id.Text = "Editor";
+					// Delete typed in the new ID box, with a preview rule selected, edits the box only.
+					InstanceView preview = DesignerTests.Field<InstanceView>(clone, "_previewRulesTree");
+					preview.SelectedInstance = ((System.Collections.IList)preview.RootInstance.GetType().GetProperty("ActionRules").GetValue(preview.RootInstance, null))[0];
+					id.Focus();
 					Application.RaiseIdle(EventArgs.Empty);
+					KeyEventArgs delete = new KeyEventArgs(Keys.Delete);
+					typeof(ClonePolicyObjectForm).GetMethod("ClonePolicyObjectForm_KeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+						.Invoke(clone, new object[] { clone, delete });
+					Assert.False(delete.Handled);
 					DesignerTests.Field<Command>(clone, "_cmdOk").Execute();
 				}
 				Role editor = _sample.Policy.Roles["Editor"];

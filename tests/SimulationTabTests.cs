@@ -137,6 +137,20 @@ namespace QuabeTro.Tests
 			});
 		}
 
+		[Fact]
+		public void DocumentGivenBeforeTheFirstActivationFillsThePropertyGrid()
+		{
+			UiThread.Run(delegate
+			{
+				using (PolicyDesignSimulationContextControl control = new PolicyDesignSimulationContextControl())
+				{
+					control.PolicyDocument = new PolicyDocument(new FilePolicyStore(), _sample.Policy);
+					control.ContextActivated(PolicyDesignForm.GetActiveForms()[0]);
+					Assert.IsType<AuthorizationContextPropertyGridAdapter>(DesignerTests.Field<PropertyGrid>(control, "_viewProps").SelectedObject);
+				}
+			});
+		}
+
 		/// <summary>
 		/// A property grid entry as Mono's grid hands it to an editor: its context serves nothing,
 		/// the provider serves the drop-down, which here picks as the user would.
@@ -152,9 +166,9 @@ namespace QuabeTro.Tests
 				_pick = pick;
 			}
 
-			public object Edit(UITypeEditor editor)
+			public object Edit(UITypeEditor editor, object value = null)
 			{
-				return editor.EditValue(this, new Provider(this), null);
+				return editor.EditValue(this, new Provider(this), value);
 			}
 
 			public IContainer Container { get { return null; } }
@@ -187,6 +201,8 @@ namespace QuabeTro.Tests
 				Assert.Equal(new[] { "Reviewer" }, new[] { roles[0] });
 				Assert.Same(_sample.Approved, new GridEntry(_sample.TitleRule, delegate(Control picker) { ((DropDownPicker)picker).SelectedItem = _sample.Approved; })
 					.Edit(new StatePropertyEditor()));
+				// With several rules selected the grid's instance is no rule, and the value is kept.
+				Assert.Same(_sample.Draft, new GridEntry(new object[] { _sample.TitleRule, _sample.ApproveRule }, null).Edit(new StatePropertyEditor(), _sample.Draft));
 			});
 		}
 	}

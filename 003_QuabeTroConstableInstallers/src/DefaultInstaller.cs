@@ -18,6 +18,7 @@ namespace QuabeTro.Constable.Installers
 
 		public override void Install(System.Collections.IDictionary stateSaver)
 		{
+			base.Install(stateSaver);
 			this.ExecHelpReg(RegisterCmdLine);
 		}
 

@@ -588,7 +588,7 @@ namespace QuabeTro.Constable.Design
 
       Type type = DesignHelper.SelectType(dialogOwner, objectType);
       if (type != null)
-        return (NamedObjectBase)CreateInstance(type, new Type[] { typeof(string) }, new object[] { objectType.Name });
+        return (NamedObjectBase)CreateInstance(type, new Type[] { typeof(string) }, new object[] { type.Name });
 
       return null;
     }

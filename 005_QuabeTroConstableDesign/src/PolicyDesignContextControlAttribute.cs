@@ -45,12 +45,12 @@ namespace QuabeTro.Constable.Design
 		}
 
 		/// <summary>
-		/// The hash is case-sensitive while Equals is not, so two equal attributes that differ in
-		/// case can produce different hashes.
+		/// The hash ignores case as Equals does, so two equal attributes that differ in case
+		/// produce the same hash.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return (_contextName + _contextDescription).GetHashCode();
+			return StringComparer.InvariantCultureIgnoreCase.GetHashCode(_contextName + _contextDescription);
 		}
 	}
 }

@@ -68,9 +68,9 @@ internal sealed class PathHelper
             // prepended separately.
             while ((dir != null) && (dir.Parent != null))
             {
-                // Only directory names count toward the limit. The root, the separators and the
-                // file name are not counted, so the result can be longer than maxLength.
-                if ((builder.Length + dir.Name.Length) > maxLength)
+                // Directory names and the file name count toward the limit. The root and the
+                // separators are not counted, so the result can be a little longer than maxLength.
+                if ((builder.Length + dir.Name.Length + info.Name.Length) > maxLength)
                 {
                     builder.Insert(0, string.Concat("...", Path.DirectorySeparatorChar));
                     break;

@@ -215,6 +215,8 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 					value = new CommandCollection();
 				}
 				_Commands = value;
+				// As in the constructor, command errors go to HandleExecuteException here.
+				_Commands.Owner = this;
 				// Old adapters refer to commands of the previous collection, so all bindings are
 				// dropped.
 				ClearCommandAssociations();
@@ -381,7 +383,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 			}
 			catch ( Exception e)
 			{
-				Trace.WriteLine(ex.ToString());
+				Trace.WriteLine(e.ToString());
 			}
 		}
 

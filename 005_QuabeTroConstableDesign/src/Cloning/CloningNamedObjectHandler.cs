@@ -126,11 +126,10 @@ namespace QuabeTro.Constable.Design.Cloning
             get { return this._templateObject; }
             set
             {
-                this._templateObject = value;
                 // The owning policy is worked out again each time the template is set. A template
-                // that has no owning policy throws here, and the template field has already been
-                // assigned by then.
+                // that has no owning policy throws here, before either field is assigned.
                 this._templateObjectPolicy = GetTemplateObjectPolicyCore(value);
+                this._templateObject = value;
             }
         }
 

@@ -185,7 +185,12 @@ namespace QuabeTro.Constable.Design.Controls
          {
             PolicySimulationViewCommand command = this.GetFirstSimulationViewCommand();
             if (command != null)
+            {
                this.HandleSimulationViewChanged(command, new CommandEventArgs(command));
+               // A document set before this first view was checked gets its grid adapter here.
+               if (this.Policy != null)
+                  this._viewProps.SelectedObject = new AuthorizationContextPropertyGridAdapter(this.Policy);
+            }
          }
       }
 
@@ -248,7 +253,7 @@ namespace QuabeTro.Constable.Design.Controls
                this.Policy.AuthorizationContextChanged += new EventHandler(this.Policy_AuthorizationContextChanged);
 
             // Only the checked view and the grid follow the new document. If no view is checked
-            // yet, the grid stays empty.
+            // yet, ContextActivated fills the grid when it checks the first view.
             IPolicySimulationView view = this.GetCheckedSimulationView();
             if (view != null)
             {

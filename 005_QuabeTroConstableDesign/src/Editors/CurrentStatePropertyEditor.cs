@@ -49,11 +49,11 @@ namespace QuabeTro.Constable.Design.Editors
 			}
 
 			// This editor works only on the authorization context adapter; any other instance
-			// yields null.
+			// keeps its value.
 			AuthorizationContextPropertyGridAdapter adapter = context.Instance as AuthorizationContextPropertyGridAdapter;
 			if (adapter == null)
 			{
-				return null;
+				return value;
 			}
 
 			DropDownPicker picker = new DropDownPicker();

@@ -58,16 +58,16 @@ namespace QuabeTro.Constable.Design.Editors
 			}
 
 			RuleBase rule = context.Instance as RuleBase;
-			NamedObjectBase namedObject = GetNamedObject(rule);
+			NamedObjectBase namedObject = (rule == null) ? null : GetNamedObject(rule);
 			// The candidate list is the collection that owns the current object, so the picker
 			// offers only siblings from the same policy.
 			NamedObjectCollectionBase namedObjects = DesignHelper.GetInternalOwner(namedObject) as NamedObjectCollectionBase;
 
 			// Without a rule, a current object or an owning collection there is nothing to pick
-			// from, and the property is set to null rather than left unchanged.
+			// from, and the value is returned unchanged.
 			if (rule == null || namedObject == null || namedObjects == null)
 			{
-				return null;
+				return value;
 			}
 
 			DropDownPicker picker = new DropDownPicker();

@@ -672,8 +672,8 @@ namespace QuabeTro.Constable.Design.Forms {
 
 		private void ClonePolicyObjectForm_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e) {
 			// KeyPreview routes Delete here from any child control. It removes a rule only while a
-			// rule is selected.
-			if (e.KeyData == Keys.Delete && this._cmdDeleteRule.Enabled) {
+			// rule is selected and the preview tree has the focus.
+			if (e.KeyData == Keys.Delete && this._cmdDeleteRule.Enabled && this._previewRulesTree.ContainsFocus) {
 				e.Handled = true;
 				this._cmdDeleteRule.Execute();
 			}

@@ -660,6 +660,8 @@ namespace QuabeTro.Constable.Design.Forms
 				TraceHelper.TraceError(exception.ToString());
 			}
 			_extensions.Clear();
+			// A document shared with other windows no longer retitles this closed one.
+			if (_document != null) _document.PolicyDocumentChanged -= new EventHandler(HandlePolicyDocumentChanged);
 			_loadedForms.Remove(this);
 			base.OnClosed (e);
 
@@ -1031,6 +1033,8 @@ namespace QuabeTro.Constable.Design.Forms
 				FilePolicyStore store = new FilePolicyStore();
 				PersistentMoniker moniker = store.CreateMoniker(files[0]);
 				if (!this.EnsurePolicyDocumentSavedOrAbandoned(moniker)) return;
+				// As in File > Close, the flag is cleared so LoadPolicyDocument does not ask again.
+				if (this.PolicyDocument != null && this.PolicyDocument.IsDirty) this.PolicyDocument.MarkClean();
 
 				this.LoadPolicyDocument(store, moniker);
 			}
@@ -1632,6 +1636,8 @@ namespace QuabeTro.Constable.Design.Forms
 			{
 				PolicyDesignForm window = new PolicyDesignForm();
 				window.OpenPolicyFile(args[0]);
+				// Another window already had the file, so this one was never shown.
+				if (! window.Visible) window.Dispose();
 			}
 		}
         

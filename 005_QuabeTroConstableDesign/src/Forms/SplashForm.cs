@@ -128,8 +128,8 @@ namespace QuabeTro.Constable.Design.Forms
 		// -------------------------------------------------------------------------		
 		public static void ScheduleStop(int milliseconds)
 		{
-			if(milliseconds < 0)
-				milliseconds = 0;
+			if(milliseconds < 1)
+				milliseconds = 1;
 
 			// This timer is never stored. Its Tick handler disposes it, so it fires only once.
 			Timer closeTimer = new Timer();

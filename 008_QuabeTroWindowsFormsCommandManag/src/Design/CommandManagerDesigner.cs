@@ -116,7 +116,8 @@ namespace QuabeTro.Windows.Forms.CommandManagement.Design
                 return;
             }
             prop = eventBinder.GetEventProperty(foundEvent);
-            if(prop == null)
+            // A command whose event is already bound, under any name, is left as it is.
+            if(prop == null || !String.IsNullOrEmpty(prop.GetValue(cmd) as string))
             {
                 return;
             }

@@ -59,7 +59,9 @@ namespace QuabeTro.Design
 				// Indexer assignment replaces any earlier info for the same type rather than
 				// throwing on a duplicate.
 				Context._typeInfos[info.Type] = info;
-				// Pre-cache the small image (to avoid repeatedly going through the resources)
+				// Pre-cache the small image (to avoid repeatedly going through the resources);
+				// an image cached for an earlier info of the type is dropped first.
+				RemoveSmallImage(info.Type);
 				AddSmallImage(info.VisualInfo.SmallImage, info.Type);
 			}
 
@@ -388,12 +390,20 @@ namespace QuabeTro.Design
 			{
 				if (assemblyFilter(assembly, baseType))
 				{
-					// GetTypes throws ReflectionTypeLoadException when some types cannot load, and
-					// that exception is not caught here.
-					Type[] types = assembly.GetTypes();
+					// GetTypes throws ReflectionTypeLoadException when some types cannot load; the
+					// types that did load are still scanned, and the failed ones are null.
+					Type[] types;
+					try
+					{
+						types = assembly.GetTypes();
+					}
+					catch (ReflectionTypeLoadException exception)
+					{
+						types = exception.Types;
+					}
 					foreach(Type type in types)
 					{
-						if (typeFilter(assembly, baseType, type))
+						if (type != null && typeFilter(assembly, baseType, type))
 						{
 							list.Add(type);
 						}

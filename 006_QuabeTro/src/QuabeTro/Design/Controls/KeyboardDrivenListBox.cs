@@ -22,14 +22,14 @@ namespace QuabeTro.Design.Controls
 				// the key continues to the form, for example to AcceptButton.
 				eventArgs.Handled = true;
 				OnEnterPressed( eventArgs );
-				return eventArgs.Handled;
+				return eventArgs.Handled || base.ProcessDialogKey( keyData );
 			}
 			else if( keyData == Keys.Escape )
 			{
 				KeyEventArgs eventArgs = new KeyEventArgs( keyData );
 				eventArgs.Handled = true;
 				OnEscapePressed( eventArgs );
-				return eventArgs.Handled;
+				return eventArgs.Handled || base.ProcessDialogKey( keyData );
 			}
 		
 			return base.ProcessDialogKey( keyData );

@@ -16,7 +16,7 @@ namespace QuabeTro.Constable.Design.Shell
 		internal const string ProgId = "cazefile.2.0";
 
 		[DllImport("shell32.dll")]
-		public static extern void SHChangeNotify(long eventId, int flags, IntPtr p1, IntPtr p2);
+		public static extern void SHChangeNotify(int eventId, int flags, IntPtr p1, IntPtr p2);
 
 		private const int SHCNE_ASSOCCHANGED = 0x08000000;
 		private const int SHCNF_IDLIST = 0x0;
