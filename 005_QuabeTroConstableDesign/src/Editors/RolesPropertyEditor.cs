@@ -43,11 +43,11 @@ namespace QuabeTro.Constable.Design.Editors
 				return value;
 			}
 
-			// Works only on the authorization context adapter; any other instance yields null.
+			// Works only on the authorization context adapter; any other instance keeps its value.
 			AuthorizationContextPropertyGridAdapter adapter = context.Instance as AuthorizationContextPropertyGridAdapter;
 			if (adapter == null)
 			{
-				return null;
+				return value;
 			}
 
 			RolesSelectorControl rolesSelector = new RolesSelectorControl();
