@@ -185,12 +185,7 @@ namespace QuabeTro.Constable.Design.Controls
          {
             PolicySimulationViewCommand command = this.GetFirstSimulationViewCommand();
             if (command != null)
-            {
                this.HandleSimulationViewChanged(command, new CommandEventArgs(command));
-               // A document set before this first view was checked gets its grid adapter here.
-               if (this.Policy != null)
-                  this._viewProps.SelectedObject = new AuthorizationContextPropertyGridAdapter(this.Policy);
-            }
          }
       }
 
@@ -252,15 +247,13 @@ namespace QuabeTro.Constable.Design.Controls
             if (this.Policy != null)
                this.Policy.AuthorizationContextChanged += new EventHandler(this.Policy_AuthorizationContextChanged);
 
-            // Only the checked view and the grid follow the new document. If no view is checked
-            // yet, ContextActivated fills the grid when it checks the first view.
+            // Only the checked view follows the new document; a view checked later gets the policy
+            // when it is selected. The grid does not depend on the view and always follows.
             IPolicySimulationView view = this.GetCheckedSimulationView();
             if (view != null)
-            {
                view.Policy = this.Policy;
-               if (this.Policy != null)
-                  this._viewProps.SelectedObject = new AuthorizationContextPropertyGridAdapter(this.Policy);
-            }
+            if (this.Policy != null)
+               this._viewProps.SelectedObject = new AuthorizationContextPropertyGridAdapter(this.Policy);
          }
       }
 
