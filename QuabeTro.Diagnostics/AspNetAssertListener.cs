@@ -112,9 +112,9 @@ namespace QuabeTro.Diagnostics
             int type = MB_ABORTRETRYIGNORE | MB_ICONHAND | MB_DEFBUTTON3 | MB_DEFAULT_DESKTOP_ONLY;
 
             //-- pass pointer explicitly, to prevent p-invoke marshaling of a null string.
-            int X = MessageBox(IntPtr.Zero, prompt, caption, type);
+            int buttonId = MessageBox(IntPtr.Zero, prompt, caption, type);
 
-            switch (X) {
+            switch (buttonId) {
                 case IDABORT: {            // User selected 'Abort'
                         // Exits the whole process with code 1, not just the current request.
                         Environment.Exit(1);
@@ -132,7 +132,7 @@ namespace QuabeTro.Diagnostics
                 // MessageBox returns 0 on failure. The error code is read here, but the assertion
                 // is then treated like Ignore.
                 case 0: {                // Call failed
-                        X = Marshal.GetLastWin32Error();
+                        buttonId = Marshal.GetLastWin32Error();
                         return false;
 
                     }
