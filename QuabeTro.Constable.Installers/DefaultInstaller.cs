@@ -31,22 +31,22 @@ namespace QuabeTro.Constable.Installers
 		{
 			try
 			{
-				DirectoryInfo oInDir = new DirectoryInfo(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location));
+				DirectoryInfo assemblyDir = new DirectoryInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 				// Help sits beside the folder holding this assembly; at a drive root Parent is
 				// null, which throws and is caught below.
-				DirectoryInfo oOutDir = new DirectoryInfo(Path.Combine(oInDir.Parent.FullName, "Help"));
-				ProcessStartInfo oStartInfo = new ProcessStartInfo
+				DirectoryInfo helpDir = new DirectoryInfo(Path.Combine(assemblyDir.Parent.FullName, "Help"));
+				ProcessStartInfo startInfo = new ProcessStartInfo
 				{
-					FileName = Path.Combine(oOutDir.FullName, "H2Reg.exe"),
+					FileName = Path.Combine(helpDir.FullName, "H2Reg.exe"),
 					Arguments = cmdLine,
 					WindowStyle = ProcessWindowStyle.Hidden,
-					WorkingDirectory = oOutDir.FullName
+					WorkingDirectory = helpDir.FullName
 				};
-				using (Process oProcess = Process.Start(oStartInfo))
+				using (Process process = Process.Start(startInfo))
 				{
 					// False if H2Reg is still running after four seconds; it is not killed, and
 					// callers ignore the result.
-					return oProcess.WaitForExit(4000);
+					return process.WaitForExit(4000);
 				}
 			}
 			catch (Exception)
