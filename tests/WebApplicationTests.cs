@@ -22,7 +22,7 @@ namespace QuabeTro.Tests
 
 		public WebApplicationTests()
 		{
-			_serve = Path.Combine(Checkout.Folder("007_QuabeTroDocumentApprovalWeb"), "serve.sh");
+			_serve = Path.Combine(Checkout.Folder("QuabeTro.DocumentApproval.Web"), "serve.sh");
 			Serve("start");
 		}
 

@@ -1,4 +1,4 @@
-<%@ Page language="c#" Codebehind="src/ViewDocuments.aspx.cs" AutoEventWireup="false" Inherits="QuabeTro.DocumentApproval.Web.ViewDocuments" %>
+<%@ Page language="c#" Codebehind="ViewDocuments.aspx.cs" AutoEventWireup="false" Inherits="QuabeTro.DocumentApproval.Web.ViewDocuments" %>
 <html>
 <head><title>Documents</title></head>
 <body>

@@ -1,4 +1,4 @@
-<%@ Page language="c#" Codebehind="src/EditDocument.aspx.cs" AutoEventWireup="false" Inherits="QuabeTro.DocumentApproval.Web.EditDocument" %>
+<%@ Page language="c#" Codebehind="EditDocument.aspx.cs" AutoEventWireup="false" Inherits="QuabeTro.DocumentApproval.Web.EditDocument" %>
 <html>
 <head><title>Document</title></head>
 <body>

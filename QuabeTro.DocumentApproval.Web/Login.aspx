@@ -1,4 +1,4 @@
-<%@ Page language="c#" Codebehind="src/Login.aspx.cs" AutoEventWireup="false" Inherits="QuabeTro.DocumentApproval.Web.Login" %>
+<%@ Page language="c#" Codebehind="Login.aspx.cs" AutoEventWireup="false" Inherits="QuabeTro.DocumentApproval.Web.Login" %>
 <%-- Stand-in for the Windows sign-in the pages were written for: Forms authentication against the users in web.config. --%>
 <html>
 <head><title>Sign in</title></head>

@@ -1,1 +1,0 @@
-<%@ Page language="c#" Codebehind="src/Default.aspx.cs" AutoEventWireup="false" Inherits="QuabeTro.DocumentApproval.Web._Default" %>
