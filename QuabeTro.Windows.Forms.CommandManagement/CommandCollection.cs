@@ -77,8 +77,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 			{
 				return List.IndexOf(cmd);
 			}
-			int result = List.Add(cmd);
-			return result;
+			return List.Add(cmd);
 		}
 
 		public void AddRange(Command [] cmds)

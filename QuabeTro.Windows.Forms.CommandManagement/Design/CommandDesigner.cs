@@ -13,7 +13,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement.Design
 	/// </summary>
 	public class CommandDesigner : ComponentDesigner
 	{
-		private IComponentChangeService _ChangeService;
+		private IComponentChangeService _changeService;
 
 		private Command Command
 		{
@@ -32,12 +32,12 @@ namespace QuabeTro.Windows.Forms.CommandManagement.Design
 			base.Initialize(component);
 			// The service can be missing outside a design host, so handlers are attached only when
 			// it is found.
-			_ChangeService = (IComponentChangeService) GetService(typeof(IComponentChangeService));
-			if ((_ChangeService != null))
+			_changeService = (IComponentChangeService) GetService(typeof(IComponentChangeService));
+			if ((_changeService != null))
 			{
-				_ChangeService.ComponentAdding += OnComponentAdding;
-				_ChangeService.ComponentAdded += OnComponentAdded;
-				_ChangeService.ComponentChanged += OnComponentChanged;
+				_changeService.ComponentAdding += OnComponentAdding;
+				_changeService.ComponentAdded += OnComponentAdded;
+				_changeService.ComponentChanged += OnComponentChanged;
 			}
 		}
 
@@ -58,11 +58,11 @@ namespace QuabeTro.Windows.Forms.CommandManagement.Design
 			base.Dispose(disposing);
 			// Handlers are detached so the long-lived change service no longer holds this
 			// designer.
-			if (disposing && (_ChangeService != null))
+			if (disposing && (_changeService != null))
 			{
-				_ChangeService.ComponentAdding -= OnComponentAdding;
-				_ChangeService.ComponentAdded -= OnComponentAdded;
-				_ChangeService.ComponentChanged -= OnComponentChanged;
+				_changeService.ComponentAdding -= OnComponentAdding;
+				_changeService.ComponentAdded -= OnComponentAdded;
+				_changeService.ComponentChanged -= OnComponentChanged;
 			}
 		}
 	}

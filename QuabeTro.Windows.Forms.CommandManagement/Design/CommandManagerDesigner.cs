@@ -11,25 +11,25 @@ namespace QuabeTro.Windows.Forms.CommandManagement.Design
     /// </summary>
     public class CommandManagerDesigner : ComponentDesigner
     {
-        private IComponentChangeService _ChangeService;
-        private DesignerVerbCollection _Verbs;
+        private IComponentChangeService _changeService;
+        private DesignerVerbCollection _verbs;
         
         public CommandManagerDesigner()
             : base()
         {
-            _Verbs = new DesignerVerbCollection(new DesignerVerb[1]{new DesignerVerb("Wire command event handlers...",OnAddEventsVerb)});
+            _verbs = new DesignerVerbCollection(new DesignerVerb[1]{new DesignerVerb("Wire command event handlers...",OnAddEventsVerb)});
         }
         public override void Initialize(IComponent component)
         {
             base.Initialize(component);
             // The service may be missing; in that case no change events are hooked and the
             // single-instance check never runs.
-            _ChangeService = (IComponentChangeService)this.GetService(typeof(IComponentChangeService));
-            if(_ChangeService != null)
+            _changeService = (IComponentChangeService)this.GetService(typeof(IComponentChangeService));
+            if(_changeService != null)
             {
-                _ChangeService.ComponentAdding += OnComponentAdding;
-                _ChangeService.ComponentAdded += OnComponentAdded;
-                _ChangeService.ComponentChanged += OnComponentChanged;
+                _changeService.ComponentAdding += OnComponentAdding;
+                _changeService.ComponentAdded += OnComponentAdded;
+                _changeService.ComponentChanged += OnComponentChanged;
             }
         }
         private void OnComponentChanged(object sender,ComponentChangedEventArgs e)
@@ -139,11 +139,11 @@ namespace QuabeTro.Windows.Forms.CommandManagement.Design
             base.Dispose(disposing);
             if(disposing)
             {
-                if(_ChangeService != null)
+                if(_changeService != null)
                 {
-                    _ChangeService.ComponentAdding -= OnComponentAdding;
-                    _ChangeService.ComponentAdded -= OnComponentAdded;
-                    _ChangeService.ComponentChanged -= OnComponentChanged;
+                    _changeService.ComponentAdding -= OnComponentAdding;
+                    _changeService.ComponentAdded -= OnComponentAdded;
+                    _changeService.ComponentChanged -= OnComponentChanged;
                 }
             }
         }
@@ -153,7 +153,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement.Design
         }
         public override DesignerVerbCollection Verbs
         {
-            get { return _Verbs;}
+            get { return _verbs;}
         }
     }
 }

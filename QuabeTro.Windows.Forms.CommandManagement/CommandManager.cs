@@ -30,24 +30,24 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		/// </summary>
 		private delegate void SetCommandFlagDelegate(Command cmd, bool flag);
 
-		private CommandCollection __Commands;
+		private CommandCollection _commands;
 		/// <summary>
 		/// Maps each UI element to the single adapter that binds it to a command; one element holds
 		/// at most one command.
 		/// </summary>
-		private Hashtable _CommandAssociations;
+		private Hashtable _commandAssociations;
 		/// <summary>
 		/// Shared by all managers, keyed by UI element type; filled once by the static constructor
 		/// and by later public registration calls.
 		/// </summary>
-		private static Hashtable _UIElementFactories = new Hashtable();
+		private static Hashtable _uiElementFactories = new Hashtable();
 		private static CultureInfo _invariantCulture = CultureInfo.InvariantCulture;
 
-		private CommandCollection _Commands
+		private CommandCollection HookedCommands
 		{
 			get
 			{
-				return __Commands;
+				return _commands;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 				set
@@ -55,18 +55,18 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 				// Moving the handlers with the collection keeps association cleanup tied to
 				// whichever collection is current and stops an old collection from reaching this
 				// manager.
-				if ((__Commands != null))
+				if ((_commands != null))
 				{
-					__Commands.CommandAdded -= OnCommandAdded;
-					__Commands.CommandsCleared -= OnCommandsCleared;
-					__Commands.CommandRemoved -= OnCommandRemoved;
+					_commands.CommandAdded -= OnCommandAdded;
+					_commands.CommandsCleared -= OnCommandsCleared;
+					_commands.CommandRemoved -= OnCommandRemoved;
 				}
-				__Commands = value;
-				if ((__Commands != null))
+				_commands = value;
+				if ((_commands != null))
 				{
-					__Commands.CommandAdded += OnCommandAdded;
-					__Commands.CommandsCleared += OnCommandsCleared;
-					__Commands.CommandRemoved += OnCommandRemoved;
+					_commands.CommandAdded += OnCommandAdded;
+					_commands.CommandsCleared += OnCommandsCleared;
+					_commands.CommandRemoved += OnCommandRemoved;
 				}
 			}
 		}
@@ -124,7 +124,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 			{
 				groupName = string.Empty;
 			}
-			foreach(Command cmd in _Commands)
+			foreach(Command cmd in HookedCommands)
 			{
 				// Group names match without case and culture, so "File" and "FILE" form one group.
 				if (0 == _invariantCulture.CompareInfo.Compare(cmd.GroupName, groupName, CompareOptions.IgnoreCase))
@@ -153,23 +153,22 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		[Description("Gets / sets the command that is associated with this item.")]
 		public Command GetCommand(object uiElement)
 		{
-			IUIElementAdapter adapter = (IUIElementAdapter) _CommandAssociations[uiElement];
+			IUIElementAdapter adapter = (IUIElementAdapter) _commandAssociations[uiElement];
 			if ((adapter != null))
 			{
 				return adapter.Command;
 			}
-			Command result = null;
-			return result;
+			return null;
 		}
 
 		public void SetCommand(object uiElement, Command cmd)
 		{
 			// Any earlier adapter is removed and disposed first, so rebinding an element or
 			// passing null never leaves two adapters on it.
-			IUIElementAdapter adapter = (IUIElementAdapter) _CommandAssociations[uiElement];
+			IUIElementAdapter adapter = (IUIElementAdapter) _commandAssociations[uiElement];
 			if ((adapter != null))
 			{
-				_CommandAssociations.Remove(uiElement);
+				_commandAssociations.Remove(uiElement);
 				DisposeAdapter(adapter);
 			}
 			if ((cmd == null))
@@ -178,15 +177,15 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 			}
 			// Binding a command that is not yet managed adds it to this manager's collection as
 			// well.
-			if (!_Commands.Contains(cmd))
+			if (!HookedCommands.Contains(cmd))
 			{
-				_Commands.Add(cmd);
+				HookedCommands.Add(cmd);
 			}
 			// Throws if no factory is registered for the element's exact type; subclasses of a
 			// registered type are not matched.
-			IUIElementAdapterFactory factory = (IUIElementAdapterFactory) _UIElementFactories[uiElement.GetType()];
+			IUIElementAdapterFactory factory = (IUIElementAdapterFactory) _uiElementFactories[uiElement.GetType()];
 			adapter = factory.CreateAdapter(cmd, uiElement);
-			_CommandAssociations[uiElement] = adapter;
+			_commandAssociations[uiElement] = adapter;
 		}
 
 		/// <summary>
@@ -205,18 +204,18 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		public CommandCollection Commands
 		   {
 			get {
-				return _Commands;
+				return HookedCommands;
 			}
 			set {
-				// A null collection is replaced with an empty one so _Commands is never null for
+				// A null collection is replaced with an empty one so HookedCommands is never null for
 				// the loops and lookups here.
 				if ((value == null))
 				{
 					value = new CommandCollection();
 				}
-				_Commands = value;
+				HookedCommands = value;
 				// As in the constructor, command errors go to HandleExecuteException here.
-				_Commands.Owner = this;
+				HookedCommands.Owner = this;
 				// Old adapters refer to commands of the previous collection, so all bindings are
 				// dropped.
 				ClearCommandAssociations();
@@ -239,12 +238,12 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 
 		public CommandManager()
 		{
-			_Commands = new CommandCollection();
-			_CommandAssociations = new Hashtable();
+			HookedCommands = new CommandCollection();
+			_commandAssociations = new Hashtable();
 
 			// Makes this manager the collection's owner so command errors are passed to
 			// HandleExecuteException here.
-			_Commands.Owner = this;
+			HookedCommands.Owner = this;
 			// Static event; while subscribed, the application keeps a reference to this manager.
 			Application.Idle += OnIdle;
 		}
@@ -272,8 +271,8 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 					ConstructorInfo c = t.GetConstructor(Type.EmptyTypes);
 					if (c != null)
 					{
-						IUIElementAdapterFactory adapter = (IUIElementAdapterFactory) c.Invoke(new object[0]);
-						_UIElementFactories[adapter.UIElementType] = adapter;
+						IUIElementAdapterFactory factory = (IUIElementAdapterFactory) c.Invoke(new object[0]);
+						_uiElementFactories[factory.UIElementType] = factory;
 					}
 				}
 			}
@@ -292,7 +291,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		{
 			// Only element types with a registered factory get the Command property in the
 			// designer.
-			return !(_UIElementFactories[extendee.GetType()] == null);
+			return !(_uiElementFactories[extendee.GetType()] == null);
 		}
 
 		bool IExtenderProvider.CanExtend(object extendee)
@@ -306,7 +305,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 
 			// Matches are copied to a list first because the caller removes entries from the
 			// table, which cannot be done while enumerating it.
-			foreach(IUIElementAdapter adapter in _CommandAssociations.Values)
+			foreach(IUIElementAdapter adapter in _commandAssociations.Values)
 			{
 				if (adapter.Command == cmd)
 				{
@@ -332,7 +331,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 			ArrayList list = GetCommandAssociations(e.Command);
 			foreach(IUIElementAdapter adapter in list)
 			{
-				_CommandAssociations.Remove(adapter.UIElement);
+				_commandAssociations.Remove(adapter.UIElement);
 				DisposeAdapter(adapter);
 			}
 		}
@@ -354,7 +353,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 				{
 					RefreshCommandStateEvent.Invoke(this, EventArgs.Empty);
 				}
-				foreach(IUIElementAdapter adapter in _CommandAssociations.Values)
+				foreach(IUIElementAdapter adapter in _commandAssociations.Values)
 				{
 					adapter.UpdateUIElementDisplay();
 				}
@@ -395,7 +394,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		void ISupportInitialize.BeginInit()
 		{
 			// Forwards designer initialization to adapters that support it.
-			foreach(IUIElementAdapter adapter in _CommandAssociations.Values)
+			foreach(IUIElementAdapter adapter in _commandAssociations.Values)
 			{
 				if (adapter is ISupportInitialize)
 				{
@@ -406,7 +405,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 
 		void ISupportInitialize.EndInit()
 		{
-			foreach(IUIElementAdapter adapter in _CommandAssociations.Values)
+			foreach(IUIElementAdapter adapter in _commandAssociations.Values)
 			{
 				if (adapter is ISupportInitialize)
 				{
@@ -427,12 +426,12 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		{
 			// Adapters are disposed before the table is cleared so none stays attached to its UI
 			// element.
-			foreach(IUIElementAdapter adapter in _CommandAssociations.Values)
+			foreach(IUIElementAdapter adapter in _commandAssociations.Values)
 			{
 				DisposeAdapter(adapter);
 			}
 
-			_CommandAssociations.Clear();
+			_commandAssociations.Clear();
 		}
 	}
 }

@@ -11,40 +11,40 @@ namespace QuabeTro.Windows.Forms.CommandManagement
     /// </summary>
     public class ButtonAdapter : IUIElementAdapter
     {
-        private Button __Button;
+        private Button _button;
         /// <summary>
         /// Setting this property moves the Click and Disposed handlers from the old button to the
         /// new one, so assigning null is all it takes to unhook.
         /// </summary>
-        private Button _Button{
+        private Button HookedButton{
             get 
             { 
-                return this.__Button; 
+                return this._button; 
             }
             // The property setter is synchronized, so swapping handlers cannot interleave with
             // another call to this setter.
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                if(__Button != null)
+                if(_button != null)
                 {
-                    ((System.ComponentModel.Component)__Button).Disposed -= _Button_Disposed;
-                    this.__Button.Click -= OnButtonClick;
+                    _button.Disposed -= OnButtonDisposed;
+                    this._button.Click -= OnButtonClick;
                 }
-                this.__Button = value; 
-                if(__Button != null)
+                this._button = value; 
+                if(_button != null)
                 {
-                    ((System.ComponentModel.Component)__Button).Disposed += _Button_Disposed;
-                    this.__Button.Click += OnButtonClick;
+                    _button.Disposed += OnButtonDisposed;
+                    this._button.Click += OnButtonClick;
                 }
             }
         }
-        private Command _Cmd;
+        private Command _command;
         public class Factory : IUIElementAdapterFactory
         {
             IUIElementAdapter IUIElementAdapterFactory.CreateAdapter(Command cmd, object uiElement)
             {
-                UIAdapterServices.CheckUIElementType(RuntimeHelpers.GetObjectValue(uiElement), typeof(Button));
+                UIAdapterServices.CheckUIElementType(uiElement, typeof(Button));
                 return new ButtonAdapter(cmd,(Button)uiElement);
             }
             public Type UIElementType
@@ -54,29 +54,29 @@ namespace QuabeTro.Windows.Forms.CommandManagement
         }
         private ButtonAdapter(Command cmd,Button button)
         {
-            this._Cmd = cmd;
-            this._Button = button;
+            this._command = cmd;
+            this.HookedButton = button;
         }
         public void Dispose()
         {
-            this._Cmd = null;
+            this._command = null;
             // Going through the property setter detaches the handlers from the button being
             // released.
-            this._Button = null;
+            this.HookedButton = null;
         }
         public Command Command
         {
-            get { return this._Cmd; }
+            get { return this._command; }
         }
         public object UIElement
         {
-            get{ return this._Button;}
+            get{ return this.HookedButton;}
         }
         private void OnButtonClick(object sender,EventArgs e)
         {
-            this._Cmd.Execute();
+            this._command.Execute();
         }
-        private void _Button_Disposed(object sender, EventArgs e)
+        private void OnButtonDisposed(object sender, EventArgs e)
         {
             // Button disposal releases the adapter, so a later UpdateUIElementDisplay does
             // nothing.
@@ -88,20 +88,20 @@ namespace QuabeTro.Windows.Forms.CommandManagement
             {
                 return;
             }
-            this._Button.Enabled = this._Cmd.Enabled;
-            this._Button.Visible = this._Cmd.Visible;
-            // Command.Text returns the same field as _Cmd, so null or empty text leaves the button
+            this.HookedButton.Enabled = this._command.Enabled;
+            this.HookedButton.Visible = this._command.Visible;
+            // Command.Text returns the same field as _command, so null or empty text leaves the button
             // caption unchanged.
             if(Strings.Len(this.Command.Text) > 0)
             {
-                this._Button.Text = this.Command.Text;
+                this.HookedButton.Text = this.Command.Text;
             }
         }
         private bool IsValid
         {
             get
             {
-                if(this._Cmd == null || this._Button == null)
+                if(this._command == null || this.HookedButton == null)
                 {
                     return false;
                 }

@@ -13,29 +13,29 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 	/// </summary>
 	public class ToolbarButtonAdapter: IUIElementAdapter, ISupportInitialize
 	{
-       private ToolBar __Toolbar;
-       private Command __Cmd;
+       private ToolBar _toolbar;
+       private Command _command;
         
        /// <summary>
        /// Replacing the toolbar moves the ButtonClick and Disposed handlers, and assigning null
        /// detaches them.
        /// </summary>
-       private ToolBar _Toolbar{
+       private ToolBar HookedToolbar{
 
-           get { return this.__Toolbar; }
+           get { return this._toolbar; }
            [MethodImpl(MethodImplOptions.Synchronized)]
            set
            {
-               if(this.__Toolbar != null)
+               if(this._toolbar != null)
                {
-                   ((System.ComponentModel.Component)(__Toolbar)).Disposed -= UIElementDisposed;
-                   this.__Toolbar.ButtonClick -= OnToolbarButtonClick;
+                   _toolbar.Disposed -= UIElementDisposed;
+                   this._toolbar.ButtonClick -= OnToolbarButtonClick;
                }
-               this.__Toolbar = value;
-               if(this.__Toolbar != null)
+               this._toolbar = value;
+               if(this._toolbar != null)
                {     
-                   ((System.ComponentModel.Component)(__Toolbar)).Disposed += UIElementDisposed;
-                   this.__Toolbar.ButtonClick += OnToolbarButtonClick;
+                   _toolbar.Disposed += UIElementDisposed;
+                   this._toolbar.ButtonClick += OnToolbarButtonClick;
                }
            }
        }
@@ -43,30 +43,30 @@ namespace QuabeTro.Windows.Forms.CommandManagement
        /// The adapter also disposes itself when the command is disposed, through the same handler
        /// used for the toolbar.
        /// </summary>
-       private Command _Cmd{
-           get { return this.__Cmd; }
+       private Command HookedCommand{
+           get { return this._command; }
            [MethodImpl(MethodImplOptions.Synchronized)]
            set
            {
-               if(this.__Cmd != null)
+               if(this._command != null)
                {
-                   this.__Cmd.Disposed -= UIElementDisposed;
+                   this._command.Disposed -= UIElementDisposed;
                }
-               this.__Cmd = value;
-               if(this.__Cmd != null)
+               this._command = value;
+               if(this._command != null)
                {
-                   this.__Cmd.Disposed += UIElementDisposed;
+                   this._command.Disposed += UIElementDisposed;
                }
            }
        }
-       private ToolBarButton _Button;
+       private ToolBarButton _button;
        
        public class Factory: IUIElementAdapterFactory
        {
        
             IUIElementAdapter IUIElementAdapterFactory.CreateAdapter(Command cmd, object uiElement)
             {
-                UIAdapterServices.CheckUIElementType(RuntimeHelpers.GetObjectValue(uiElement), typeof(ToolBarButton));
+                UIAdapterServices.CheckUIElementType(uiElement, typeof(ToolBarButton));
                 return new ToolbarButtonAdapter(cmd,(ToolBarButton)uiElement);
             }
             
@@ -87,31 +87,31 @@ namespace QuabeTro.Windows.Forms.CommandManagement
         private ToolbarButtonAdapter(Command cmd,ToolBarButton button)
             : base()
         {
-            this._Cmd = cmd;
+            this.HookedCommand = cmd;
             // The toolbar is unknown here; it is looked up from the button's parent in EndInit.
-            this._Button = button;
+            this._button = button;
         }
         
         public void Dispose()
         {
-            this._Cmd = null;
+            this.HookedCommand = null;
             // Clearing the toolbar detaches its click and disposal handlers; clearing the command
             // detaches its Disposed handler.
-            this._Toolbar = null;
-            this._Cmd = null;
+            this.HookedToolbar = null;
+            this.HookedCommand = null;
         }
         
         public Command Command
         {
             get
             {
-                return this._Cmd;
+                return this.HookedCommand;
             }
         }
         
         public object UIElement
         {
-            get{ return this._Button;}
+            get{ return this._button;}
         }
         
         public void UpdateUIElementDisplay()
@@ -120,19 +120,19 @@ namespace QuabeTro.Windows.Forms.CommandManagement
             {
                 return;
             }
-            this._Button.Enabled = _Cmd.Enabled;
+            this._button.Enabled = HookedCommand.Enabled;
             // Pushed is only set for toggle buttons; other styles ignore the command's Checked
             // state.
-            if(_Button.Style == ToolBarButtonStyle.ToggleButton)
+            if(_button.Style == ToolBarButtonStyle.ToggleButton)
             {
-                _Button.Pushed = this._Cmd.Checked;
+                _button.Pushed = this.HookedCommand.Checked;
             }
-            this._Button.Visible = this._Cmd.Visible;
+            this._button.Visible = this.HookedCommand.Visible;
             if(Strings.Len(this.Command.Text) > 0)
             {
                 // Command text becomes the tooltip, not the caption; empty text keeps the existing
                 // tooltip.
-                this._Button.ToolTipText = this.Command.Text;
+                this._button.ToolTipText = this.Command.Text;
             }
         }
         /// <summary>
@@ -143,9 +143,9 @@ namespace QuabeTro.Windows.Forms.CommandManagement
         {
             // Every button on the toolbar raises this event, so only a click on this exact button
             // runs the command.
-            if(object.ReferenceEquals(e.Button, this._Button))
+            if(object.ReferenceEquals(e.Button, this._button))
             {
-                this._Cmd.Execute();
+                this.HookedCommand.Execute();
             }
         }
         void ISupportInitialize.BeginInit()
@@ -153,20 +153,20 @@ namespace QuabeTro.Windows.Forms.CommandManagement
         }
         void ISupportInitialize.EndInit()
         {
-            if(_Button != null)
+            if(_button != null)
             {
-                // When the button has no parent, _Toolbar becomes null and the adapter stays
+                // When the button has no parent, HookedToolbar becomes null and the adapter stays
                 // invalid.
-                this._Toolbar = _Button.Parent;
+                this.HookedToolbar = _button.Parent;
             }
         }
         private bool IsValid
         {
             get
             {
-                // All three are needed; before EndInit _Toolbar is still null, so updates are
+                // All three are needed; before EndInit HookedToolbar is still null, so updates are
                 // skipped.
-                if(_Cmd == null || _Toolbar == null || _Button == null)
+                if(HookedCommand == null || HookedToolbar == null || _button == null)
                 {
                     return false;
                 }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
-using System.Runtime.CompilerServices;
 
 namespace QuabeTro.Windows.Forms.CommandManagement
 {
@@ -11,8 +10,8 @@ namespace QuabeTro.Windows.Forms.CommandManagement
     /// </summary>
     public class MenuItemAdapter :IUIElementAdapter
     {
-        private Command _Cmd;
-        private MenuItem _MenuItem;
+        private Command _command;
+        private MenuItem _menuItem;
         
         public class Factory : IUIElementAdapterFactory
         {
@@ -20,7 +19,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
             {
                 // The exact-type check runs before the cast, so a wrong element gives
                 // InvalidOperationException instead of InvalidCastException.
-                UIAdapterServices.CheckUIElementType(RuntimeHelpers.GetObjectValue(uiElement), typeof(MenuItem));
+                UIAdapterServices.CheckUIElementType(uiElement, typeof(MenuItem));
                 return new MenuItemAdapter(cmd,(MenuItem)uiElement);
             }
             
@@ -32,46 +31,46 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 
         private MenuItemAdapter(Command cmd, MenuItem menuItem)
         {
-            _Cmd = cmd;
-            _MenuItem = menuItem;
+            _command = cmd;
+            _menuItem = menuItem;
             // Both handlers stay attached until Dispose or until the menu item itself is disposed.
-            _MenuItem.Click += OnMenuItemClick;
-            _MenuItem.Disposed += OnMenuItemDisposed;
+            _menuItem.Click += OnMenuItemClick;
+            _menuItem.Disposed += OnMenuItemDisposed;
         }
         
         public void Dispose()
         {
             // Safe to call more than once; after the first call both fields are null and the
             // unhooking is skipped.
-            this._Cmd = null;
-            if(_MenuItem != null)
+            this._command = null;
+            if(_menuItem != null)
             {
-                _MenuItem.Click -= OnMenuItemClick;
-                _MenuItem.Disposed -= OnMenuItemDisposed;
+                _menuItem.Click -= OnMenuItemClick;
+                _menuItem.Disposed -= OnMenuItemDisposed;
             }
-            this._MenuItem = null;
+            this._menuItem = null;
         }
         
         public Command Command
         {
-            get { return _Cmd; }
+            get { return _command; }
         }
         
         public object UIElement
         {
-            get{ return _MenuItem;}
+            get{ return _menuItem;}
         }
         
         private void OnMenuItemClick(object sender,EventArgs e)
         {
-            _Cmd.Execute();
+            _command.Execute();
         }
         
         private void OnMenuItemDisposed(object sender,EventArgs e)
         {
             // The item is cleared first, so the Dispose call below skips unhooking the item that
             // is already being disposed.
-            this._MenuItem = null;
+            this._menuItem = null;
             this.Dispose();
         }
         
@@ -81,14 +80,14 @@ namespace QuabeTro.Windows.Forms.CommandManagement
             {
                 return;
             }
-            _MenuItem.Enabled = _Cmd.Enabled;
-            _MenuItem.Checked = _Cmd.Checked;
-            _MenuItem.Visible = _Cmd.Visible;
+            _menuItem.Enabled = _command.Enabled;
+            _menuItem.Checked = _command.Checked;
+            _menuItem.Visible = _command.Visible;
             // An empty or null command text keeps the item's current text, because Strings.Len
             // returns 0 for null.
-            if(Strings.Len(_Cmd.Text) > 0)
+            if(Strings.Len(_command.Text) > 0)
             {
-                _MenuItem.Text = _Cmd.Text;
+                _menuItem.Text = _command.Text;
             }
         }
         
@@ -96,7 +95,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
         {
             get
             {
-                if(_Cmd == null || _MenuItem == null)
+                if(_command == null || _menuItem == null)
                 {
                     return false;
                 }

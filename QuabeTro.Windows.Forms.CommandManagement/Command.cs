@@ -34,10 +34,10 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 			}
 		}
 
-		private bool _Enabled;
-		private bool _Checked;
+		private bool _enabled;
+		private bool _checked;
 		private bool _visible;
-		private string _Name;
+		private string _name;
 		private object _owner;
 		private string _groupName;
 		private string _text;
@@ -48,11 +48,11 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		{
 			get
 			{
-				return _Enabled;
+				return _enabled;
 			}
 			set
 			{
-				_Enabled = value;
+				_enabled = value;
 			}
 		}
 
@@ -61,11 +61,11 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		{
 			get
 			{
-				return _Checked;
+				return _checked;
 			}
 			set
 			{
-				_Checked = value;
+				_checked = value;
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 			{
 				// An explicit name comes first, then the designer site name, then an empty string,
 				// so the result is never null.
-				string result = _Name;
+				string result = _name;
 				if ((result == null))
 				{
 					if ((Site != null))
@@ -153,7 +153,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 			}
 			set
 			{
-				_Name = value;
+				_name = value;
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 		{
 			// Enabled and Visible start true, matching their DefaultValue attributes; GroupName
 			// and Text start empty, although the attributes declare null.
-			_Enabled = true;
+			_enabled = true;
 			_visible = true;
 			_groupName = string.Empty;
 			_text = string.Empty;

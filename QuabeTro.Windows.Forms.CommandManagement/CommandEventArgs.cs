@@ -2,7 +2,7 @@ namespace QuabeTro.Windows.Forms.CommandManagement
 {
     public class CommandEventArgs : System.EventArgs
     {
-        private Command _Cmd;
+        private Command _command;
         
         public CommandEventArgs(Command cmd)
         {
@@ -11,12 +11,12 @@ namespace QuabeTro.Windows.Forms.CommandManagement
             {
                 throw new System.ArgumentNullException("cmd");
             }
-            _Cmd = cmd;
+            _command = cmd;
         }
         
         public Command Command
         {
-            get{ return _Cmd;}
+            get{ return _command;}
         }
     }
 }

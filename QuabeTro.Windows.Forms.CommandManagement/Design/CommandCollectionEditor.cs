@@ -31,23 +31,23 @@ namespace QuabeTro.Windows.Forms.CommandManagement.Design
 		protected override object SetItems(object editValue, object[] value)
 		{
 			CommandCollection col = (CommandCollection) editValue;
-			ArrayList lst_remove;
+			ArrayList toRemove;
 			// Commands absent from the new list are removed first, then new ones are added;
 			// commands kept in both are left in place and fire no events.
-			ArrayList lst_toadd = new ArrayList(value);
-			lst_remove = new ArrayList();
+			ArrayList toAdd = new ArrayList(value);
+			toRemove = new ArrayList();
 			foreach(Command cmd in col)
 			{
-				if (!lst_toadd.Contains(cmd))
+				if (!toAdd.Contains(cmd))
 				{
-					lst_remove.Add(cmd);
+					toRemove.Add(cmd);
 				}
 			}
-			foreach(Command o in lst_remove)
+			foreach(Command o in toRemove)
 			{
 				col.Remove(o);
 			}
-			foreach(Command o in lst_toadd)
+			foreach(Command o in toAdd)
 			{
 				if (!col.Contains(o))
 				{
