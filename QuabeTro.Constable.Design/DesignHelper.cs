@@ -406,16 +406,16 @@ namespace QuabeTro.Constable.Design
       if (ctorArgTypes.Length != ctorArgValues.Length)
         throw new InvalidOperationException(ResHelper.GetString("Err.ArgumentTypesAndValuesArrayMismatch"));
 
-      // n counts matches from 1, so occurrenceOrder 1 means the first argument whose type is
-      // assignable to type. Null entries in ctorArgTypes are skipped.
-      int n = 1;
-      for (int n2 = 0; n2 < ctorArgTypes.Length; n2++)
-        if (ctorArgTypes[n2] != null && type.IsAssignableFrom(ctorArgTypes[n2]))
+      // occurrence counts matches from 1, so occurrenceOrder 1 means the first argument whose
+      // type is assignable to type. Null entries in ctorArgTypes are skipped.
+      int occurrence = 1;
+      for (int index = 0; index < ctorArgTypes.Length; index++)
+        if (ctorArgTypes[index] != null && type.IsAssignableFrom(ctorArgTypes[index]))
         {
-          if (n == occurrenceOrder)
-            return ctorArgValues[n2];
+          if (occurrence == occurrenceOrder)
+            return ctorArgValues[index];
 
-          n++;
+          occurrence++;
         }
 
       // Reached when fewer than occurrenceOrder arguments match.
