@@ -1,5 +1,5 @@
 // Assembly attributes from the PrivateAssemblyInfo of the assembly that compiles this file; the
-// shell (001) compiles it too, so the registry path of its per-user settings gets its product and version.
+// shell compiles it too, so the registry path of its per-user settings gets its product and version.
 using System.Reflection;
 
 [assembly: AssemblyDescription(PrivateAssemblyInfo.Description)]

@@ -15,7 +15,7 @@ using Xunit;
 namespace QuabeTro.Tests
 {
 	/// <summary>
-	/// The design framework (006) as the designer uses it.
+	/// The design framework (QuabeTro) as the designer uses it.
 	/// </summary>
 	public class DesignFrameworkTests
 	{
