@@ -74,10 +74,7 @@ namespace QuabeTro.Diagnostics
                     Debugger.Break();
 
                 }
-            } catch (Exception ex) {
-                ProjectData.SetProjectError(ex);
-                ProjectData.ClearProjectError();
-
+            } catch (Exception) {
             }
         }
 
@@ -105,8 +102,6 @@ namespace QuabeTro.Diagnostics
 
         private bool DisplayAssertMessageBox(string caption, string prompt)
         {
-            bool result = default;
-
             // MB_DEFAULT_DESKTOP_ONLY lets the box appear on the interactive desktop.
             // MB_DEFBUTTON3 makes Ignore the default, so pressing Enter carries on.
             int type = MB_ABORTRETRYIGNORE | MB_ICONHAND | MB_DEFBUTTON3 | MB_DEFAULT_DESKTOP_ONLY;
@@ -137,7 +132,7 @@ namespace QuabeTro.Diagnostics
 
                     }
             }
-            return result;
+            return false;
         }
 
         private string StackTraceToString(StackTrace trace)
