@@ -17,13 +17,13 @@ namespace QuabeTro.Constable.Design.Controls
 	public sealed class PolicySimulationViewFormControl : UserControl,
 		IPolicySimulationView, ISupportInitialize
 	{
-		#region class MyButton
+		#region class ReadOnlyButton
 
 		/// <summary>
 		/// Button whose Enabled is replaced by a read-only flag, so a disabled rule's button still
 		/// shows its context menu and tooltip but ignores clicks.
 		/// </summary>
-		private class MyButton : Button
+		private class ReadOnlyButton : Button
 		{
 			private bool _readOnly;
 
@@ -317,19 +317,19 @@ namespace QuabeTro.Constable.Design.Controls
 
 				visible.Add (rule.Action);
 
-				MyButton butt = new MyButton ();
-				butt.Text = rule.Action.ToString ();
-				butt.Tag = rule;
-				butt.ContextMenu = _ruleMenu;
-				butt.Left = left;
-				butt.Top = top;
-				butt.Click += new EventHandler(ActionRuleButtonClick);
-				butt.ReadOnly = ! rule.IsEnabled
+				ReadOnlyButton button = new ReadOnlyButton ();
+				button.Text = rule.Action.ToString ();
+				button.Tag = rule;
+				button.ContextMenu = _ruleMenu;
+				button.Left = left;
+				button.Top = top;
+				button.Click += new EventHandler(ActionRuleButtonClick);
+				button.ReadOnly = ! rule.IsEnabled
 					;
-				_toolTips.SetToolTip (butt, ResHelper.GetString("Info.ExecuteActionButtonTip", rule.Action));
-				left += butt.Width + margin;
+				_toolTips.SetToolTip (button, ResHelper.GetString("Info.ExecuteActionButtonTip", rule.Action));
+				left += button.Width + margin;
 
-				_topPanel.Controls.Add(butt);
+				_topPanel.Controls.Add(button);
 			}
 		}
 		#endregion

@@ -25,7 +25,7 @@ namespace QuabeTro.Constable.Design.Controls
 		private MenuItem _menuSelectAll;
 		private MenuItem _menuUnselectAll;
 		private MenuItem _menuInvertSelection;
-		private EventHandler m_UserInteractionFinished;
+		private EventHandler _userInteractionFinished;
 		private bool _isCommitted;
 		#endregion
 
@@ -159,12 +159,12 @@ namespace QuabeTro.Constable.Design.Controls
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				m_UserInteractionFinished = (EventHandler) Delegate.Combine(m_UserInteractionFinished, value);
+				_userInteractionFinished = (EventHandler) Delegate.Combine(_userInteractionFinished, value);
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				m_UserInteractionFinished = (EventHandler) Delegate.Remove(m_UserInteractionFinished, value);
+				_userInteractionFinished = (EventHandler) Delegate.Remove(_userInteractionFinished, value);
 			}
 		}
 
@@ -224,8 +224,8 @@ namespace QuabeTro.Constable.Design.Controls
 
 		private void OnUserInteractionFinished()
 		{
-			if(m_UserInteractionFinished!=null)
-				m_UserInteractionFinished(this,EventArgs.Empty);
+			if(_userInteractionFinished!=null)
+				_userInteractionFinished(this,EventArgs.Empty);
 		}
 
 		private void _list_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
