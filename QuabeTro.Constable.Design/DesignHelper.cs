@@ -71,7 +71,7 @@ namespace QuabeTro.Constable.Design
       AppClipboard.RegisterHandler(typeof(ActionRule), new ActionRuleClipboardHandler());
       // Each model type maps to one handler; registering a second handler for the same type goes
       // through AppClipboard's own rules.
-      AppClipboard.RegisterHandler(typeof(PropertyRule), new PropertyRuleRuleClipboardHandler());
+      AppClipboard.RegisterHandler(typeof(PropertyRule), new PropertyRuleClipboardHandler());
       AppClipboard.RegisterHandler(typeof(AuthorizationPolicy), new PolicyClipboardHandler());
     }
 
@@ -217,21 +217,21 @@ namespace QuabeTro.Constable.Design
       ValidationHelper.ValidateNotNullArgument(source, "source");
       ValidationHelper.ValidateNotNullArgument(target, "target");
 
-      PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(source);
-      PropertyDescriptorCollection properties2 = TypeDescriptor.GetProperties(target);
+      PropertyDescriptorCollection sourceProperties = TypeDescriptor.GetProperties(source);
+      PropertyDescriptorCollection targetProperties = TypeDescriptor.GetProperties(target);
 
 
       // Properties are matched by name, ignoring case, and copied only when the types are equal,
       // the target is writable and the target is serializable. Values are assigned as they are, so
       // reference values end up shared between source and target.
-      foreach (PropertyDescriptor propertyInfo in properties)
+      foreach (PropertyDescriptor sourceProperty in sourceProperties)
       {
         // search for matching property
-        PropertyDescriptor propertyInfo2 = properties2.Find(propertyInfo.Name, true);
-        if (propertyInfo2 != null && CanCopyProperty(propertyInfo, propertyInfo2))
+        PropertyDescriptor targetProperty = targetProperties.Find(sourceProperty.Name, true);
+        if (targetProperty != null && CanCopyProperty(sourceProperty, targetProperty))
         {
-          object value = propertyInfo.GetValue(source);
-          propertyInfo2.SetValue(target, value);
+          object value = sourceProperty.GetValue(source);
+          targetProperty.SetValue(target, value);
         }
       }
     }

@@ -43,7 +43,7 @@ namespace QuabeTro.Constable.Design.Fallback
 		public FallbackAction(string id) : this("", new Hashtable(new CaseInsensitiveHashCodeProvider(), new CaseInsensitiveComparer()), id)
 		{
 			// Adding a key that already exists would throw, but the table is always new here.
-			FallbackProperties.Add("OriginalType", "(unknown)");
+			FallbackProperties.Add(Names.Properties.OriginalType, "(unknown)");
 		}
 		/// <summary>
 		/// Initializes a new instance of the FallbackAction class.

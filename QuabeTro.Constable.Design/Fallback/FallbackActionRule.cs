@@ -44,7 +44,7 @@ namespace QuabeTro.Constable.Design.Fallback
 		{
 			// This key goes into a brand-new table, so the Add cannot collide with an existing
 			// entry.
-			FallbackProperties.Add("OriginalType", "(unknown)");
+			FallbackProperties.Add(Names.Properties.OriginalType, "(unknown)");
 		}
 
 		/// <summary>

@@ -39,7 +39,7 @@ namespace QuabeTro.Constable.Design.Fallback
 		/// </summary>
 		public FallbackPolicy(string id) : this("", new Hashtable(new CaseInsensitiveHashCodeProvider(), new CaseInsensitiveComparer()), id)
 		{
-			FallbackProperties.Add("OriginalType", "(unknown)");
+			FallbackProperties.Add(Names.Properties.OriginalType, "(unknown)");
 		}
 		/// <summary>
 		/// Initializes a new instance of the FallbackPolicy class.

@@ -24,7 +24,7 @@ namespace QuabeTro.Constable.Design.Fallback
 
         public FallbackProperty(string id) : this("", new Hashtable(new CaseInsensitiveHashCodeProvider(), new CaseInsensitiveComparer()), id)
         {
-            FallbackProperties.Add("OriginalType", "(unknown)");
+            FallbackProperties.Add(Names.Properties.OriginalType, "(unknown)");
         }
 
         public FallbackProperty(string originalTypeName, Hashtable fallbackProperties, string id) : base(id)

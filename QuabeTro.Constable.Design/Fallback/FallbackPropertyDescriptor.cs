@@ -25,7 +25,7 @@ namespace QuabeTro.Constable.Design.Fallback
 		{
 			get
 			{
-                if (string.Compare(_propertyName, "OriginalType", true, CultureInfo.InvariantCulture) == 0)
+                if (string.Compare(_propertyName, Names.Properties.OriginalType, true, CultureInfo.InvariantCulture) == 0)
                 {
 				return ResHelper.GetString("Info.FallbackOriginalTypePropertyDescription");
                     }

@@ -23,7 +23,7 @@ namespace QuabeTro.Constable.Design.Fallback
 
         public FallbackPropertyRule(Property property, Role role, State state) : this("", new Hashtable(new CaseInsensitiveHashCodeProvider(), new CaseInsensitiveComparer()), property, role, state, true, true)
         {
-            FallbackProperties.Add("OriginalType", "(unknown)");
+            FallbackProperties.Add(Names.Properties.OriginalType, "(unknown)");
         }
 
         public FallbackPropertyRule(string originalTypeName, Hashtable fallbackProperties, Property property, Role role, State state, bool isVisible, bool isEnabled) : base(property, role, state, isVisible, isEnabled)

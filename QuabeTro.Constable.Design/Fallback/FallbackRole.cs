@@ -24,7 +24,7 @@ namespace QuabeTro.Constable.Design.Fallback
 
         public FallbackRole(string id) : this("", new Hashtable(new CaseInsensitiveHashCodeProvider(), new CaseInsensitiveComparer()), id)
         {
-            FallbackProperties.Add("OriginalType", "(unknown)");
+            FallbackProperties.Add(Names.Properties.OriginalType, "(unknown)");
         }
 
         public FallbackRole(string originalTypeName, Hashtable fallbackProperties, string id) : base(id)

@@ -24,7 +24,7 @@ namespace QuabeTro.Constable.Design.Fallback
 
         public FallbackState(string id) : this("", new Hashtable(new CaseInsensitiveHashCodeProvider(), new CaseInsensitiveComparer()), id)
         {
-            FallbackProperties.Add("OriginalType", "(unknown)");
+            FallbackProperties.Add(Names.Properties.OriginalType, "(unknown)");
         }
 
         public FallbackState(string originalTypeName, Hashtable fallbackProperties, string id) : base(id)

@@ -10,7 +10,7 @@ namespace QuabeTro.Constable.Design.Clipboard
 	/// Allows for rules to be cut, copied and pasted onto policies, prompting the user for
 	/// creation of additional objects if necessary.
 	/// </summary>
-	public class PropertyRuleRuleClipboardHandler : RuleBaseClipboardHandler
+	public class PropertyRuleClipboardHandler : RuleBaseClipboardHandler
 	{
 		/// <summary>
 		/// Validates the pasted instance.
